@@ -1,0 +1,80 @@
+using System.Collections;
+using UnityEngine;
+
+public class FollowerObject : MonoBehaviour
+{
+    private ObjectType _objectType;
+    private Animator _animator;
+
+    public float Speed = 2f;
+    public float AnimSpeed = 1.4f;
+    
+    private DraggableObject _draggable;
+
+    private GameManager _gameManager;
+    private StageManager _stageManager;
+    
+    private Stage _targetStage;
+    private bool _inited;
+
+
+    public void Init(GameManager gameManager)
+    {
+        // Runs once; later calls keep the first GameManager.
+        if(_inited)
+            return;
+        _gameManager = gameManager;
+        _stageManager = _gameManager.StageManager;
+
+        _draggable = GetComponent<DraggableObject>();
+        _inited = true;
+    }
+
+    public void StartFollowing() {
+        enabled = true;
+        // Records the current stage so Update doesn't start a walk right away.
+        _targetStage = _gameManager.GetStageByName(_stageManager.GetStageForPosition(transform.position));
+    }
+
+    public void StopFollowing() {
+        enabled = false;
+        StopAllCoroutines();
+    }
+
+    private void Update() {
+        // Acts only when the active stage changes: aborts any walk and heads for this character's
+        // snap point there.
+        if (_stageManager.ActiveStage == _targetStage)
+            return;
+        if (_draggable.WalkInProgress) {
+            StopAllCoroutines();
+            _draggable.StopWalk();
+        }
+        _targetStage = _stageManager.ActiveStage;
+
+        var hoistPoint = _targetStage.GetSnapPointByCharacter(_draggable.ObjectType);
+
+        StartCoroutine(WalkRoutine(hoistPoint));
+    }
+
+    private IEnumerator WalkRoutine(SnapPoint targetPoint)
+    {
+        // Sets DefaultRotation after one second, so only walks longer than that end facing the
+        // snap point's rotation.
+        StartCoroutine(SetRotationRoutine(targetPoint.transform.localRotation));
+        var originalAnimSepeed = _draggable.Animator.speed;
+        // Animator runs at AnimSpeed when Speed exceeds 1; if the routine is stopped, the restore
+        // below never runs.
+        _draggable.Animator.speed = Speed > 1 ? AnimSpeed : 1f;
+        yield return _draggable.WalkTo(_stageManager.ActiveStage, targetPoint.transform.localPosition, Speed);
+        _draggable.Animator.speed = originalAnimSepeed;
+        // Makes the new spot the default for later returns.
+        _draggable.SaveTransform();
+    }
+
+    private IEnumerator SetRotationRoutine(Quaternion targetPointRotation)
+    {
+        yield return new WaitForSeconds(1f);
+        _draggable.DefaultRotation = targetPointRotation;
+    }
+}
