@@ -56,7 +56,7 @@ public class AdvocateDecisionDirector : Director
         AddAction( ObjectType.Advocate, Typewriter, TypewriterActivated );
         AddPlayerDialog( Typewriter, "AdvocateDecisionTypewriterOnlyAdvocate" );
         AddAction( ObjectType.Advocate, ObjectType.Warden, WardenActivated );
-        AddPlayerDialog( ObjectType.Warden, "AdvocateDecisionConnectionsOnlyAdvocate", dontRemove: true );
+        AddPlayerDialog( ObjectType.Warden, "AdvocateDecisionConnectionsOnlyAdvocate", autoplay: true );
     }
     
     private IEnumerator AdvocateSelected( DraggableObject obj1, DraggableObject obj2 )

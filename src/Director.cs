@@ -132,9 +132,9 @@ public class Director : MonoBehaviour
         onComplete(result);
     }
     
-    protected void AddPlayerDialog(ObjectType objectType, string nodeName, System.Func<IEnumerator> onComplete = null, bool repeatable = false)
+    protected void AddPlayerDialog(ObjectType objectType, string nodeName, System.Func<IEnumerator> onComplete = null, bool autoplay = false)
     {
-        AddAction(ObjectType.Player, objectType, () => StartCoroutine(Dialogue(nodeName, onComplete)), repeatable);
+        AddAction(ObjectType.Player, objectType, () => StartCoroutine(Dialogue(nodeName, onComplete)), autoplay);
     }
 
     protected void AddPlayerDialog(ObjectType objectType, string nodeName, UnityAction onComplete)
@@ -167,9 +167,9 @@ public class Director : MonoBehaviour
         AddAction(_manager.GetObjectByType(whoType), targetType, () => StartCoroutine(action()), false);
     }
 
-    protected void AddAction(ObjectType whoType, DraggableObject target, System.Func<DraggableObject, DraggableObject, IEnumerator> action, bool repeatable = false)
+    protected void AddAction(ObjectType whoType, DraggableObject target, System.Func<DraggableObject, DraggableObject, IEnumerator> action, bool doMatch = false)
     {
-        AddAction(_manager.GetObjectByType(whoType), target, action, repeatable);
+        AddAction(_manager.GetObjectByType(whoType), target, action, doMatch);
     }
 
     protected void AddAction(ObjectType whoType, ObjectType targetType, System.Func<DraggableObject, DraggableObject, IEnumerator> action, bool repeatable = false)
@@ -187,7 +187,7 @@ public class Director : MonoBehaviour
         AddAction(_manager.GetObjectByType(whoType), _manager.GetObjectByType(targetType), action, repeatable);
     }
 
-    protected void AddOpenAction(ObjectType whoType, DraggableObject target, UnityAction action = null, SoundId? sound = null)
+    protected void AddOpenAction(ObjectType whoType, DraggableObject target, UnityAction action = null, SoundId? soundOpen = null)
     {
         AddAction(_manager.GetObjectByType(whoType), target, () =>
         {
@@ -196,7 +196,7 @@ public class Director : MonoBehaviour
             // callback and sound.
             target.SetEnabled(false);
             action?.Invoke();
-            if (sound != null) _manager.SoundManager.PlaySound(sound.Value, target.transform, 0f);
+            if (soundOpen != null) _manager.SoundManager.PlaySound(soundOpen.Value, target.transform, 0f);
         }, false);
     }
 
@@ -212,7 +212,7 @@ public class Director : MonoBehaviour
         AddInteraction(interaction, who, repeatable);
     }
 
-    protected void AddAction(DraggableObject who, DraggableObject target, System.Func<DraggableObject, DraggableObject, IEnumerator> action, bool repeatable = false)
+    protected void AddAction(DraggableObject who, DraggableObject target, System.Func<DraggableObject, DraggableObject, IEnumerator> action, bool doMatch = false)
     {
         var interaction = new Interaction
         {
@@ -220,7 +220,7 @@ public class Director : MonoBehaviour
             InvokableWithParams = (a, b) => StartCoroutine(action(a, b)),
         };
 
-        AddInteraction(interaction, who, repeatable);
+        AddInteraction(interaction, who, doMatch);
     }
 
     protected void AddAction(DraggableObject who, DraggableObject target, UnityAction action, bool repeatable = false)

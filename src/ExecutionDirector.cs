@@ -113,7 +113,7 @@ public class ExecutionDirector : Director
         // leave through the door after the 1.9 s door delay.
         AddAction(ObjectType.Player, Door, DoorActionHideShade);
         AddAction(ObjectType.Player, Door, GuardsFall);
-        AddDoorAction(Door, EndGameScene, false, doorDelay: 1.9f);
+        AddDoorAction(Door, EndGameScene, false, endWaitTime: 1.9f);
 
         // Interaction stays stopped for 1.5 s while the change animation plays.
         yield return new WaitForSeconds(1.5f);

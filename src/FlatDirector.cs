@@ -239,7 +239,7 @@ public class FlatDirector : Director
 
         AddPlayerDialog(ObjectType.Gurbachova, "GurbachovaCommentAfter", null, false);
         // From here on the door leads to the courtroom instead of being refused.
-        AddDoorAction(Door, EndScene, false, doorDelay: 1.9f);
+        AddDoorAction(Door, EndScene, false, endWaitTime: 1.9f);
     }
 
     private void HideWarden()

@@ -1,0 +1,209 @@
+// Stand-in for the Unity engine: the perspective camera, box colliders, ray casts and layers.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    // Looks along its transform's forward axis and projects onto the whole screen (1920x1080).
+    public class Camera : Behaviour
+    {
+        public float fieldOfView { get; set; } = 60;
+        public float nearClipPlane { get; set; } = 0.3f;
+        public float farClipPlane { get; set; } = 1000;
+        public Rect pixelRect => new Rect(0, 0, Screen.width, Screen.height);
+        public int pixelWidth => Screen.width;
+        public int pixelHeight => Screen.height;
+        public float aspect => (float)pixelWidth / pixelHeight;
+
+        public static Camera main
+        {
+            get
+            {
+                foreach (var go in Engine.Objects)
+                {
+                    if (go.CompareTag("MainCamera") && go.activeInHierarchy && go.GetComponent<Camera>() is Camera c && c.enabled)
+                    {
+                        return c;
+                    }
+                }
+                return null;
+            }
+        }
+
+        // Half the view's height at distance 1.
+        private float HalfHeight => MathF.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
+
+        // z is the distance along the view axis.
+        public Vector3 WorldToScreenPoint(Vector3 position)
+        {
+            Vector3 v = Quaternion.Inverse(transform.rotation) * (position - transform.position);
+            float h = HalfHeight * v.z;
+            if (h == 0)
+            {
+                return new Vector3(pixelWidth / 2f, pixelHeight / 2f, v.z);
+            }
+            return new Vector3((0.5f + v.x / (h * aspect) * 0.5f) * pixelWidth, (0.5f + v.y / h * 0.5f) * pixelHeight, v.z);
+        }
+
+        public Vector3 ScreenToWorldPoint(Vector3 position)
+        {
+            float h = HalfHeight * position.z;
+            var view = new Vector3((position.x / pixelWidth - 0.5f) * 2 * h * aspect, (position.y / pixelHeight - 0.5f) * 2 * h, position.z);
+            return transform.position + transform.rotation * view;
+        }
+
+        // Starts on the near plane, as the engine's does.
+        public Ray ScreenPointToRay(Vector3 position)
+        {
+            Vector3 near = ScreenToWorldPoint(new Vector3(position.x, position.y, nearClipPlane));
+            return new Ray(near, near - transform.position);
+        }
+    }
+
+    public struct RaycastHit
+    {
+        public Vector3 point { get; set; }
+        public Vector3 normal { get; set; }
+        public float distance { get; set; }
+        public Collider collider { get; set; }
+        public Transform transform => collider?.transform;
+    }
+
+    public static class Physics
+    {
+        public const int DefaultRaycastLayers = ~(1 << 2);
+
+        // The nearest enabled box collider of an active object on the mask that the ray meets.
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
+        {
+            hitInfo = default;
+            foreach (var go in Engine.Objects)
+            {
+                if ((layerMask & (1 << go.layer)) == 0 || !go.activeInHierarchy)
+                {
+                    continue;
+                }
+                foreach (var c in go._components)
+                {
+                    if (c is BoxCollider box && box.enabled && box.Hit(ray, out var hit) && hit.distance <= maxDistance
+                        && (hitInfo.collider == null || hit.distance < hitInfo.distance))
+                    {
+                        hitInfo = hit;
+                    }
+                }
+            }
+            return hitInfo.collider != null;
+        }
+
+        // Slab test of a ray against an axis-aligned box; distance is where it enters (0 if it starts inside).
+        internal static bool RayBox(Vector3 origin, Vector3 dir, Vector3 min, Vector3 max, out float distance)
+        {
+            float tMin = 0, tMax = float.PositiveInfinity;
+            distance = 0;
+            for (int i = 0; i < 3; i++)
+            {
+                if (MathF.Abs(dir[i]) < 1e-9f)
+                {
+                    if (origin[i] < min[i] || origin[i] > max[i])
+                    {
+                        return false;
+                    }
+                    continue;
+                }
+                float t1 = (min[i] - origin[i]) / dir[i], t2 = (max[i] - origin[i]) / dir[i];
+                tMin = MathF.Max(tMin, MathF.Min(t1, t2));
+                tMax = MathF.Min(tMax, MathF.Max(t1, t2));
+                if (tMin > tMax)
+                {
+                    return false;
+                }
+            }
+            distance = tMin;
+            return true;
+        }
+    }
+
+    public class Collider : Component
+    {
+        public bool enabled { get; set; } = true;
+        public bool isTrigger { get; set; }
+
+        // The world-space box around the collider; empty at the object's position while disabled.
+        public Bounds bounds => enabled && gameObject.activeInHierarchy ? WorldBounds() : new Bounds(transform.position, Vector3.zero);
+
+        internal virtual Bounds WorldBounds() => new Bounds(transform.position, Vector3.zero);
+
+    }
+
+    public class BoxCollider : Collider
+    {
+        public Vector3 center { get; set; }
+        public Vector3 size { get; set; } = Vector3.one;
+
+        internal override Bounds WorldBounds()
+        {
+            var b = new Bounds(transform.TransformPoint(center), Vector3.zero);
+            Vector3 e = size * 0.5f;
+            for (int i = 0; i < 8; i++)
+            {
+                b.Encapsulate(transform.TransformPoint(center + new Vector3((i & 1) == 0 ? -e.x : e.x, (i & 2) == 0 ? -e.y : e.y,
+                    (i & 4) == 0 ? -e.z : e.z)));
+            }
+            return b;
+        }
+
+        // The ray in the box's own space, where the box is axis-aligned; the ray parameter is unchanged by the mapping.
+        internal bool Hit(Ray ray, out RaycastHit hit)
+        {
+            hit = default;
+            Vector3 o = transform.InverseTransformPoint(ray.origin);
+            Vector3 d = transform.InverseTransformPoint(ray.origin + ray.direction) - o;
+            Vector3 e = size * 0.5f;
+            if (!Physics.RayBox(o, d, center - e, center + e, out float t))
+            {
+                return false;
+            }
+            Vector3 local = o + d * t - center;
+            Vector3 n = Vector3.zero;
+            int axis = 0;
+            float best = -1;
+            for (int i = 0; i < 3; i++)
+            {
+                float f = e[i] > 0 ? MathF.Abs(local[i]) / e[i] : 0;
+                if (f > best)
+                {
+                    best = f;
+                    axis = i;
+                }
+            }
+            n[axis] = MathF.Sign(local[axis]);
+            hit = new RaycastHit
+            {
+                point = ray.GetPoint(t), distance = t, collider = this, normal = transform.TransformDirection(n).normalized
+            };
+            return true;
+        }
+    }
+
+    public struct LayerMask
+    {
+        private static readonly string[] _names = new string[32];
+
+        static LayerMask()
+        {
+            _names[0] = "Default";
+            _names[1] = "TransparentFX";
+            _names[2] = "Ignore Raycast";
+            _names[4] = "Water";
+            _names[5] = "UI";
+            _names[6] = "DragPlane";
+        }
+
+        public int value { get; set; }
+
+        public static implicit operator int(LayerMask mask) => mask.value;
+        public static implicit operator LayerMask(int value) => new LayerMask { value = value };
+
+        public static int NameToLayer(string layerName) => Array.IndexOf(_names, layerName);
+    }
+}
