@@ -82,16 +82,7 @@ namespace UnityEngine
 
         public void Play(string stateName, int layer = -1, float normalizedTime = 0) => Play(StringToHash(stateName), layer, normalizedTime);
 
-        public void Play(int stateNameHash, int layer = -1, float normalizedTime = 0)
-        {
-            Record("Play", stateNameHash);
-        }
-
-        internal override void OnCloned()
-        {
-            base.OnCloned();
-            _parameters = new Dictionary<int, object>(_parameters);
-        }
+        public void Play(int stateNameHash, int layer = -1, float normalizedTime = 0) => Record("Play", stateNameHash);
     }
 
     public class ScriptableObject : Object

@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine: the base Object (destroyed objects compare equal to null), Destroy, Instantiate and Find.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -87,7 +86,6 @@ namespace UnityEngine
 
         public static T[] FindObjectsOfType<T>(bool includeInactive) where T : Object =>
             Engine.Find(typeof(T), includeInactive).ConvertAll(o => (T)o).ToArray();
-
     }
 
     public class UnassignedReferenceException : SystemException

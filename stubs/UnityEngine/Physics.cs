@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine: the perspective camera, box colliders, ray casts and layers.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -63,7 +62,6 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Vector3 point { get; set; }
-        public Vector3 normal { get; set; }
         public float distance { get; set; }
         public Collider collider { get; set; }
         public Transform transform => collider?.transform;
@@ -163,24 +161,7 @@ namespace UnityEngine
             {
                 return false;
             }
-            Vector3 local = o + d * t - center;
-            Vector3 n = Vector3.zero;
-            int axis = 0;
-            float best = -1;
-            for (int i = 0; i < 3; i++)
-            {
-                float f = e[i] > 0 ? MathF.Abs(local[i]) / e[i] : 0;
-                if (f > best)
-                {
-                    best = f;
-                    axis = i;
-                }
-            }
-            n[axis] = MathF.Sign(local[axis]);
-            hit = new RaycastHit
-            {
-                point = ray.GetPoint(t), distance = t, collider = this, normal = transform.TransformDirection(n).normalized
-            };
+            hit = new RaycastHit { point = ray.GetPoint(t), distance = t, collider = this };
             return true;
         }
     }

@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine: Canvas, the UI graphics and button, and the event system's pointer clicks.
 using System;
-using System.Collections.Generic;
+using System.Linq;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -162,9 +162,8 @@ namespace UnityEngine.EventSystems
         {
             var canvases = Engine.Find(typeof(Canvas), false).ConvertAll(o => (Canvas)o)
                 .FindAll(c => c.isActiveAndEnabled && ((RectTransform)c.transform)._isScreen);
-            canvases.Sort((a, b) => a.sortingOrder.CompareTo(b.sortingOrder));
             GameObject top = null;
-            foreach (var c in canvases)
+            foreach (var c in canvases.OrderBy(c => c.sortingOrder))
             {
                 Walk(c.transform, screenPos, ref top);
             }
