@@ -7,6 +7,8 @@ public static class Program
     public static void Main(string[] args)
     {
         Scenes.Register();
+        // A direct start of CrazyTown or Execution names the ending the chapter before would set.
+        Scenes.Ending = args.Length > 1 ? args[1] : null;
         var session = new Session(args.Length > 0 ? args[0] : "ClearScene");
         string line;
         while (!session.Ended && (line = Console.ReadLine()) != null)

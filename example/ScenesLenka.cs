@@ -206,7 +206,7 @@ public static partial class Scenes
             var figure = rig.Character(ObjectType.SmallAdvocate);
             figure.name = field + i;
             figure.transform.SetParent(rig[stage].transform, false);
-            figure.transform.localPosition = new Vector3(x, 0, Mathf.Abs(x) > 2.2f ? -0.4f : -0.6f);
+            figure.transform.localPosition = new Vector3(x, 0, -0.5f);
             figure.transform.localScale = Vector3.one * (FigureSize.y / Rig.CharacterSize.y);
             return figure;
         }).ToArray();

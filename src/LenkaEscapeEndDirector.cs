@@ -48,7 +48,7 @@ public class LenkaEscapeEndDirector : Director
             // Only Lenka can be dropped onto a pile to eat it.
             AddAction(ObjectType.Lenka, pile, LenkaCollectRoutine, false);
         }
-        AddAction(ObjectType.Player, ObjectType.Lenka, LenkaInteraction);
+        AddAction(ObjectType.Player, ObjectType.Lenka, LenkaInteraction, true);
         StartFollow(ObjectType.Lenka);
     }
 

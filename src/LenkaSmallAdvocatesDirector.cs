@@ -62,7 +62,7 @@ public class LenkaSmallAdvocatesDirector : Director
         
         
         // Talking to Lenka repeats the intro until six figures are hung.
-        AddAction(ObjectType.Player, ObjectType.Lenka, LenkaActivated);
+        AddAction(ObjectType.Player, ObjectType.Lenka, LenkaActivated, true);
         
         
         AddOpenAction(ObjectType.Player, ClosetCabinet);

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: the host API that drives frames and scenes (see contract.md), and the scene manager.
+// Stand-in for the Unity engine: the host API that drives frames and scenes, and the scene manager.
 using System;
 using System.Collections.Generic;
 using System.IO;
