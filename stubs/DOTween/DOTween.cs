@@ -115,7 +115,19 @@ namespace DG.Tweening
             foreach (var t in _tweens.ToArray())
             {
                 if (t.Active && t.CreatedFrame != _frame)
-                    t.Advance(t.IsIndependentUpdate ? Time.unscaledDeltaTime : Time.deltaTime);
+                {
+                    // As DOTween's safe mode: a tween whose getter or setter fails is killed with a
+                    // warning, and the others go on.
+                    try
+                    {
+                        t.Advance(t.IsIndependentUpdate ? Time.unscaledDeltaTime : Time.deltaTime);
+                    }
+                    catch (Exception e)
+                    {
+                        t.Active = false;
+                        Debug.LogWarning("tween killed: " + e.GetType().Name + ": " + e.Message);
+                    }
+                }
             }
             _tweens.RemoveAll(t => !t.Active);
             _frame++;
@@ -152,7 +164,7 @@ namespace DG.Tweening
         }
 
         /// <summary>False once killed or completed.</summary>
-        internal bool Active { get; private set; } = true;
+        internal bool Active { get; set; } = true;
         internal bool Completed { get; private set; }
 
         public void Kill(bool complete = false)
