@@ -6,9 +6,20 @@ public static partial class Scenes
 {
     static void RegisterAdvocate()
     {
-        Host.Scenes["Advocate"] = Advocate;
-        Host.Scenes["LawAdvocate"] = LawAdvocate;
-        Host.Scenes["LawAdvocate2"] = LawAdvocate2;
+        Host.Scenes["Advocate"] = () => AnimatorsSet(Advocate);
+        Host.Scenes["LawAdvocate"] = () => AnimatorsSet(LawAdvocate);
+        Host.Scenes["LawAdvocate2"] = () => AnimatorsSet(LawAdvocate2);
+    }
+
+    // A scene file holds each object's Animator as DraggableObject.Reset found it; Init's own
+    // lookup misses it on the objects that start inactive (small advocates, merged doors...).
+    static void AnimatorsSet(System.Action build)
+    {
+        build();
+        foreach (var draggable in Object.FindObjectsOfType<DraggableObject>(true))
+        {
+            draggable.Animator ??= draggable.GetComponent<Animator>();
+        }
     }
 
     // The advocate's flat: hallway, kitchen, office and closet; the typewriter with the courtroom
@@ -26,7 +37,7 @@ public static partial class Scenes
 
         intro.AdvocateBranchDirector = small;
         intro.LenksBranchDirector = lenka;
-        intro.BrokenPlate = Prop("BrokenPlate", rig[StageName.Hallway].transform, new Vector3(-2.2f, 0, -1f), false);
+        intro.BrokenPlate = Scenery("BrokenPlate", rig[StageName.Hallway].transform, new Vector3(-2.2f, 0, -1f), false);
 
         small.AdvocateDecisionDirector = decision;
         SmallAdvocates(rig, small);
@@ -52,10 +63,10 @@ public static partial class Scenes
         law.FinalDoor = ScaledDoor(rig, "FinalDoor", StageName.Law1, new Vector3(-1.5f, 0, 0.4f), 1f, false);
         law.MidDoor1.gameObject.SetActive(false);
         law.FinalDoor.gameObject.SetActive(false);
-        law.BackWallSegment = Prop("BackWallSegment", rig[StageName.Law1].transform, new Vector3(-1.5f, 0, 0.6f), true);
+        law.BackWallSegment = Scenery("BackWallSegment", rig[StageName.Law1].transform, new Vector3(-1.5f, 0, 0.6f), true);
         law.DoorRight1 = rig.Door("DoorRight1", StageName.Law2, new Vector3(-2f, 0, 0.3f));
         law.DoorRight2 = rig.Door("DoorRight2", StageName.Law2, new Vector3(2.2f, 0, 0.3f));
-        law.HelpArrows = HelpArrows(rig[StageName.Law1].transform);
+        law.HelpArrows = ArrowPair(rig[StageName.Law1].transform);
 
         // Lenka's branch: three boxes in her closet merge into the final box the player jumps into.
         lenka.MusicLoop = Rig.Clip("Music_LenkaEscape");
@@ -65,7 +76,7 @@ public static partial class Scenes
         lenka.MidBox1 = rig.Obj("MidBox1", StageName.ClosetLenka, new Vector3(0.6f, 0, 0.2f), Vector3.one, false);
         lenka.FinalBox = rig.Obj("FinalBox", StageName.ClosetLenka, new Vector3(0.6f, 0, 0.3f), Vector3.one * 1.4f, false);
         lenka.FinalBoxSnapPoint = Rig.Go("FinalBoxSnapPoint", lenka.FinalBox.transform, new Vector3(0, 0, -0.9f)).transform;
-        lenka.HelpArrows = HelpArrows(rig[StageName.ClosetLenka].transform);
+        lenka.HelpArrows = ArrowPair(rig[StageName.ClosetLenka].transform);
     }
 
     // Ten small advocates fall into the office and walk to their rooms: five to the closet (one
@@ -74,13 +85,13 @@ public static partial class Scenes
     static void SmallAdvocates(Rig rig, AdvocateSmallAdvocatesDirector small)
     {
         const StageName closet = StageName.Closet, kitchen = StageName.Kitchen;
-        small.Hole1 = Hole(rig, "Hole1", closet, true);
-        small.Hole2 = Hole(rig, "Hole2", kitchen, false);
-        small.ClosetCabinet = Container(rig, "ClosetCabinet", closet, new Vector3(-0.9f, 1.8f, 0.5f), new Vector3(1f, 0.8f, 0.5f));
-        small.ClosetFridge = Container(rig, "ClosetFridge", closet, new Vector3(2.4f, 0, 0.3f), new Vector3(0.8f, 1.8f, 0.6f));
-        small.Bed = Container(rig, "Bed", closet, new Vector3(-1.9f, 0, 0.2f), new Vector3(1.6f, 0.6f, 1f));
-        small.KitchenCounter = Container(rig, "KitchenCounter", kitchen, new Vector3(-2.2f, 1.8f, 0.5f), new Vector3(1f, 0.8f, 0.5f));
-        small.KitchenCabinet = Container(rig, "KitchenCabinet", kitchen, new Vector3(-2.2f, 0, 0.3f), new Vector3(1.2f, 0.9f, 0.6f));
+        small.Hole1 = FloorHole(rig, "Hole1", closet, true);
+        small.Hole2 = FloorHole(rig, "Hole2", kitchen, false);
+        small.ClosetCabinet = Hideout(rig, "ClosetCabinet", closet, new Vector3(-0.9f, 1.8f, 0.5f), new Vector3(1f, 0.8f, 0.5f));
+        small.ClosetFridge = Hideout(rig, "ClosetFridge", closet, new Vector3(2.4f, 0, 0.3f), new Vector3(0.8f, 1.8f, 0.6f));
+        small.Bed = Hideout(rig, "Bed", closet, new Vector3(-1.9f, 0, 0.2f), new Vector3(1.6f, 0.6f, 1f));
+        small.KitchenCounter = Hideout(rig, "KitchenCounter", kitchen, new Vector3(-2.2f, 1.8f, 0.5f), new Vector3(1f, 0.8f, 0.5f));
+        small.KitchenCabinet = Hideout(rig, "KitchenCabinet", kitchen, new Vector3(-2.2f, 0, 0.3f), new Vector3(1.2f, 0.9f, 0.6f));
         small.BedAdvocateTarget = Rig.Go("BedAdvocateTarget", rig[closet].transform, new Vector3(-0.8f, 0, -1.2f)).transform;
         small.FallMusic = new Sound { Clip = Rig.Clip("Music_SmallAdvocatesFall") };
         small.HornMusic = new Sound { Clip = Rig.Clip("Music_SmallAdvocatesHorn") };
@@ -92,20 +103,20 @@ public static partial class Scenes
         drop.PuffParticlesPrefab = Host.Prefab(Rig.Go("Puff"));
         drop.PuffParticlesPrefab.AddComponent<ParticleSystem>();
 
-        small.ClosetCabinetAdvocate = Drop(rig, drop, "ClosetCabinetAdvocate", closet, new Vector3(-0.9f, 1.85f, 0.2f), small.ClosetCabinet, true);
-        Drop(rig, drop, "SmallAdvocate0", closet, new Vector3(-0.7f, 0, -1.1f));
-        Drop(rig, drop, "SmallAdvocate1", kitchen, new Vector3(-1.2f, 0, -1.1f));
-        small.KitchenCounterAdvocate = Drop(rig, drop, "KitchenCounterAdvocate", kitchen, new Vector3(-2.2f, 1.85f, 0.2f), small.KitchenCounter, true);
-        small.BedAdvocate = Drop(rig, drop, "BedAdvocate", closet, new Vector3(-1.9f, 0.1f, 0.2f), small.Bed, false, 90f);
-        Drop(rig, drop, "SmallAdvocate2", kitchen, new Vector3(-0.5f, 0, -0.6f));
-        small.ClosetFridgeAdvocate = Drop(rig, drop, "ClosetFridgeAdvocate", closet, new Vector3(2.4f, 0.5f, 0f), small.ClosetFridge, true);
-        Drop(rig, drop, "SmallAdvocate3", closet, new Vector3(0.5f, 0, -0.9f));
-        small.KitchenCabinetAdvocate = Drop(rig, drop, "KitchenCabinetAdvocate", kitchen, new Vector3(-2.2f, 0.1f, -0.05f), small.KitchenCabinet, true);
-        Drop(rig, drop, "SmallAdvocate4", kitchen, new Vector3(2.5f, 0, -1f));
+        small.ClosetCabinetAdvocate = SmallAdvocate(rig, drop, "ClosetCabinetAdvocate", closet, new Vector3(-0.9f, 1.85f, 0.2f), small.ClosetCabinet, true);
+        SmallAdvocate(rig, drop, "SmallAdvocate0", closet, new Vector3(-0.7f, 0, -1.1f));
+        SmallAdvocate(rig, drop, "SmallAdvocate1", kitchen, new Vector3(-1.2f, 0, -1.1f));
+        small.KitchenCounterAdvocate = SmallAdvocate(rig, drop, "KitchenCounterAdvocate", kitchen, new Vector3(-2.2f, 1.85f, 0.2f), small.KitchenCounter, true);
+        small.BedAdvocate = SmallAdvocate(rig, drop, "BedAdvocate", closet, new Vector3(-1.9f, 0.1f, 0.2f), small.Bed, false, 90f);
+        SmallAdvocate(rig, drop, "SmallAdvocate2", kitchen, new Vector3(-0.5f, 0, -0.6f));
+        small.ClosetFridgeAdvocate = SmallAdvocate(rig, drop, "ClosetFridgeAdvocate", closet, new Vector3(2.4f, 0.5f, 0f), small.ClosetFridge, true);
+        SmallAdvocate(rig, drop, "SmallAdvocate3", closet, new Vector3(0.5f, 0, -0.9f));
+        small.KitchenCabinetAdvocate = SmallAdvocate(rig, drop, "KitchenCabinetAdvocate", kitchen, new Vector3(-2.2f, 0.1f, -0.05f), small.KitchenCabinet, true);
+        SmallAdvocate(rig, drop, "SmallAdvocate4", kitchen, new Vector3(2.5f, 0, -1f));
     }
 
     // A hole in the floor of a room with its light.
-    static DraggableObject Hole(Rig rig, string name, StageName stage, bool active)
+    static DraggableObject FloorHole(Rig rig, string name, StageName stage, bool active)
     {
         var hole = rig.Obj(name, stage, new Vector3(1.5f, 0, -0.4f), new Vector3(0.9f, 0.5f, 0.2f), active);
         Rig.Go("Light", hole.transform, new Vector3(0, 0.6f, -0.3f)).AddComponent<Light>();
@@ -113,7 +124,7 @@ public static partial class Scenes
     }
 
     // A cabinet, fridge or bed, disabled until the small advocate hidden in it arrives.
-    static DraggableObject Container(Rig rig, string name, StageName stage, Vector3 position, Vector3 size)
+    static DraggableObject Hideout(Rig rig, string name, StageName stage, Vector3 position, Vector3 size)
     {
         var container = rig.Obj(name, stage, position, size);
         container.Collider = container.GetComponent<Collider>();
@@ -123,7 +134,7 @@ public static partial class Scenes
 
     // A small advocate dropped by PeriodicallyDropObjects, with its target point on the room's
     // stage; a hidden one vanishes there until its container opens, a lying one waits under the bed.
-    static DraggableObject Drop(Rig rig, PeriodicallyDropObjects drop, string name, StageName stage, Vector3 target,
+    static DraggableObject SmallAdvocate(Rig rig, PeriodicallyDropObjects drop, string name, StageName stage, Vector3 target,
         DraggableObject container = null, bool hidden = false, float roll = 0f)
     {
         var advocate = Rig.Obj(name, null, Vector3.zero, new Vector3(0.35f, 0.6f, 0.3f), false);
@@ -148,7 +159,7 @@ public static partial class Scenes
     }
 
     // Scenery that is not dragged: a plate, a wall segment.
-    static GameObject Prop(string name, Transform parent, Vector3 position, bool active)
+    static GameObject Scenery(string name, Transform parent, Vector3 position, bool active)
     {
         var prop = Rig.Go(name, parent, position);
         prop.AddComponent<MeshRenderer>().material = new Material(Shader.Find("Standard"));
@@ -157,7 +168,7 @@ public static partial class Scenes
     }
 
     // Two arrow sprites that fade in as a hint.
-    static GameObject HelpArrows(Transform stage)
+    static GameObject ArrowPair(Transform stage)
     {
         var arrows = Rig.Go("HelpArrows", stage, new Vector3(0, 2.6f, 0));
         Rig.Go("ArrowLeft", arrows.transform, new Vector3(-1f, 0, 0)).AddComponent<SpriteRenderer>();
@@ -182,7 +193,7 @@ public static partial class Scenes
         law.ParticlesFall = Rig.Go("ParticlesFall", law.BigPic1.transform, new Vector3(0, 1.2f, -0.2f));
         law.ParticlesFall.AddComponent<ParticleSystem>();
         law.ParticlesFall.SetActive(false);
-        law.HelpArrows = HelpArrows(rig[StageName.Law1].transform);
+        law.HelpArrows = ArrowPair(rig[StageName.Law1].transform);
         law.ImageSound = new Sound { Clip = Rig.Clip("Music_Image") };
 
         // Door1 <-> Door3 join the middle and the left room; Door2 -> Door4 -> Door5 -> Door2 go round.
