@@ -106,12 +106,7 @@ public class AdvocateTypewriterDirector : Director
         {
             StartCoroutine(SwitchToCrazytown());
         }
-        else
-        {
-            // Declining registers the confirm dialog on the Advocate again, so the player can
-            // decide later.
-            AddDecisionDialog(ObjectType.Advocate, "AdvocateTypewriterConfirm", AfterDecision);
-        }
+        // Declining adds nothing: AdvocateSelected stays registered, so the player can decide later.
     }
 
     IEnumerator Hooked(DraggableObject who, DraggableObject hook)

@@ -60,7 +60,7 @@ public class LenkaEscapeStartDirector : Director
     }
 
     private void AddOpenCloseAction(ObjectType whoType, DraggableObject target) 
-        => AddAction(_manager.GetObjectByType(whoType), target, OpenCloseRoutine);
+        => AddAction(_manager.GetObjectByType(whoType), target, OpenCloseRoutine, true);
 
     private IEnumerator OpenCloseRoutine(DraggableObject b1, DraggableObject b2)
     {
