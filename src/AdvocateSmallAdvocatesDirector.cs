@@ -147,9 +147,9 @@ public class AdvocateSmallAdvocatesDirector : Director
             _manager.SoundManager.PlaySound(SoundRef.Advocate.A_O_Cupboard_down_close);
             KitchenCabinet.PlayAnimation(AnimatorTrigger.CloseTrigger); }
 
-        // The check uses == so each hole hides only once, at exactly five advocates.
-        if (_counterH1 == 5) HideHole(Hole1);
-        if (_counterH2 == 5) HideHole(Hole2);
+        // Each hole hides only once, when its own fifth advocate goes in.
+        if (hole == Hole1 && _counterH1 == 5) HideHole(Hole1);
+        if (hole == Hole2 && _counterH2 == 5) HideHole(Hole2);
 
         // The tenth advocate ends the sequence. If it went into Hole2, the kitchen dialogue plays
         // and the advocate walks to the Closet first.
