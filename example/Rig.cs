@@ -64,6 +64,8 @@ public class Rig
     public static Rig Build(string music)
     {
         var rig = new Rig();
+        // Updated before the pause menu, so an Escape that closes the menu does not pause again.
+        rig.Manager = Go("GameManager").AddComponent<GameManager>();
         rig.BuildCamera();
         rig.BuildUi();
         rig.BuildSound(music);
@@ -77,7 +79,6 @@ public class Rig
             rig.Character(type);
         }
         rig.Floats = Go("Floaters").AddComponent<FloatManager>();
-        rig.Manager = Go("GameManager").AddComponent<GameManager>();
         rig.Manager.Camera = rig.Camera;
         rig.Manager.StageManager = rig.StageManager;
         rig.Manager.DialogueManager = rig.Dialogue;

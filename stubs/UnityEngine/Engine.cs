@@ -179,10 +179,11 @@ namespace UnityEngine
                     Send(b, "Start");
                 }
             }
-            all = _behaviours.ToArray();
+            // A behaviour enabled during this frame's updates waits for the next frame.
+            all = Array.FindAll(_behaviours.ToArray(), b => b._live && b._started);
             foreach (var b in all)
             {
-                if (b._live && b._started)
+                if (b._live)
                 {
                     Send(b, "Update");
                 }
