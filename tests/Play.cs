@@ -1,6 +1,7 @@
 // Test helper: plays a scene with the host's own commands and returns what a player saw and heard.
 using System;
 using System.IO;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -14,16 +15,43 @@ public static class Play
     /// </summary>
     public static string Run(string scene, string commands)
     {
+        return string.Concat(Steps(scene, commands));
+    }
+
+    /// <summary>
+    /// As Run, with the commands given in steps; returns what each step printed (the first step
+    /// also holds what the scene printed on start), so a step can be checked on its own.
+    /// </summary>
+    public static string[] Steps(string scene, params string[] steps)
+    {
         var output = new StringWriter();
         Host.Out = output;
         Scenes.Register();
         var session = new Session(scene);
-        foreach (var line in commands.Split('\n'))
+        var printed = new string[steps.Length];
+        var at = 0;
+        for (int i = 0; i < steps.Length; i++)
         {
-            session.Execute(line);
+            foreach (var line in steps[i].Split('\n'))
+            {
+                session.Execute(line);
+            }
+            var all = output.ToString();
+            printed[i] = all.Substring(at);
+            at = all.Length;
         }
         Host.Out = Console.Out;
-        return output.ToString();
+        return printed;
+    }
+
+    /// <summary>
+    /// The screen position `look` printed for the name (an object, or `text` for a text shown).
+    /// </summary>
+    public static Vector2 At(string output, string name)
+    {
+        var match = Regex.Match(output, "look: .*\\b" + Regex.Escape(name) + " (-?\\d+),(-?\\d+)");
+        Assert.True(match.Success, "look shows no " + name + "\n---\n" + output);
+        return new Vector2(int.Parse(match.Groups[1].Value), int.Parse(match.Groups[2].Value));
     }
 
     /// <summary>
