@@ -40,7 +40,10 @@ namespace TMPro
                 _text = value;
                 _laidOut = false;
                 if (value.Length > 0 && gameObject.activeInHierarchy)
+                {
+                    _shownThisFrame.Remove(this);
                     PrintShown();
+                }
             }
         }
 
@@ -109,11 +112,30 @@ namespace TMPro
                 info.mesh.colors32 = info.colors32;
         }
 
+        // A text whose object is shown prints at the end of the frame, so one that gets its text
+        // right after being shown prints only that text.
+        private static readonly System.Collections.Generic.List<TMP_Text> _shownThisFrame = new System.Collections.Generic.List<TMP_Text>();
+        private static bool _hooked;
+
         protected override void OnEnable()
         {
             base.OnEnable();
-            if (_text.Length > 0)
-                PrintShown();
+            if (!_hooked)
+            {
+                _hooked = true;
+                Host.AfterLateUpdate += PrintShownThisFrame;
+            }
+            _shownThisFrame.Add(this);
+        }
+
+        private static void PrintShownThisFrame()
+        {
+            foreach (var shown in _shownThisFrame.ToArray())
+            {
+                if (shown != null && shown.isActiveAndEnabled && shown._text.Length > 0)
+                    shown.PrintShown();
+            }
+            _shownThisFrame.Clear();
         }
 
         private void PrintShown()
