@@ -47,7 +47,7 @@ public static partial class Scenes
         var credits = Rig.Ui("CreditsPanel", canvas);
         credits.gameObject.SetActive(false);
         credits.gameObject.AddComponent<Image>().color = Color.black;
-        Rig.Text("Text", credits, new Vector2(0, 150), new Vector2(1200, 400), "The Trial, after Franz Kafka");
+        Rig.Text("Text", credits, new Vector2(0, 150), new Vector2(1200, 400), "A story in chapters, after Franz Kafka");
         Rig.Button("Close", credits, new Vector2(0, -300), title.CloseCredits);
         title.Credits = credits.gameObject;
 

@@ -165,7 +165,7 @@ public static partial class Scenes
         execution.BlackOverlay = Overlay(rig, "BlackOverlay", new Color(0.05f, 0.05f, 0.05f, 0f));
         execution.FinalMessage = Rig.Ui("FinalMessage", rig.Canvas.transform);
         execution.FinalMessage.gameObject.SetActive(false);
-        Rig.Text("Text", execution.FinalMessage, new Vector2(0, 60), new Vector2(1200, 160), "The Trial");
+        Rig.Text("Text", execution.FinalMessage, new Vector2(0, 60), new Vector2(1200, 160), "The End");
         var small = Rig.Text("SmallText", execution.FinalMessage, new Vector2(0, -80), new Vector2(1200, 80), "after Franz Kafka");
         small.gameObject.AddComponent<TextEffect>();
         small.gameObject.SetActive(false);

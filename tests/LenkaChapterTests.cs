@@ -110,7 +110,7 @@ public class LenkaChapterTests
             "text: Good evening, Mr K.", "text: Without a hat? One doesn't go out like that.", "sound: E_O_Hat_put",
             "sound: G_O_Door_open_K", "text: They led him silently through the town", "text: There he had to kneel.",
             "sound: E_O_Kneel_down", "text: The trial was over. The file was closed.", "sound: Music_FinalTitle",
-            "text: The Trial", "text: after Franz Kafka", "scene: ClearScene");
+            "text: The End", "text: after Franz Kafka", "scene: ClearScene");
     }
 
     // Plays the first `count` steps of a command file, starting with an ending as Program.cs does.

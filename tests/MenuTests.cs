@@ -56,7 +56,7 @@ public class MenuTests
     public void CreditsOpenAndCloseAndQuitEnds()
     {
         var steps = Play.Steps("ClearScene", "button Credits\nlook", "button Close\nlook", "button Quit\nlook");
-        Play.InOrder(steps[0], "sound: UI_Click", "look: text", "\"The Trial, after Franz Kafka\"", "look: button Close");
+        Play.InOrder(steps[0], "sound: UI_Click", "look: text", "\"A story in chapters, after Franz Kafka\"", "look: button Close");
         Play.InOrder(steps[1], "sound: UI_Click", TitleButtons);
         Assert.DoesNotContain("Kafka", steps[1]);
         Assert.DoesNotContain("Close", steps[1]);
