@@ -2,7 +2,6 @@
 // commands are in Data/Advocate, split into steps by `#` lines; a chapter that goes on from an
 // earlier one in the same scene plays the earlier chapters' files first.
 using System;
-using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -100,8 +99,6 @@ public class AdvocateChapterTests
     // part of one between `#` lines).
     static string[] Steps(string scene, params string[] files)
     {
-        var commands = string.Join("\n#\n", files.Select(f =>
-            File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Data", "Advocate", f + ".txt")).Replace("\r", "")));
-        return Play.Steps(scene, Regex.Split(commands, "^#.*$", RegexOptions.Multiline));
+        return Play.Steps(scene, Play.FileSteps(files.Select(f => "Advocate/" + f + ".txt").ToArray()));
     }
 }

@@ -1,7 +1,6 @@
 // Lenka's chapters and the endings (jobs 20–27), played with the commands a player types; the long
 // command lists are in Data/Lenka, split into steps by `#` lines.
 using System;
-using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -116,8 +115,7 @@ public class LenkaChapterTests
     // Plays the first `count` steps of a command file, starting with an ending as Program.cs does.
     static string[] Steps(string scene, string file, int count = int.MaxValue, string ending = null)
     {
-        var commands = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Data", "Lenka", file)).Replace("\r", "");
         Scenes.Ending = ending;
-        return Play.Steps(scene, Regex.Split(commands, "^#.*\n", RegexOptions.Multiline).Take(count).ToArray());
+        return Play.Steps(scene, Play.FileSteps("Lenka/" + file).Take(count).ToArray());
     }
 }

@@ -1,6 +1,7 @@
 // Test helper: plays a scene with the host's own commands and returns what a player saw and heard.
 using System;
 using System.IO;
+using System.Linq;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
@@ -42,6 +43,17 @@ public static class Play
         }
         Host.Out = Console.Out;
         return printed;
+    }
+
+    /// <summary>
+    /// The commands of command files under tests/Data, split into steps at each `#` line; each file
+    /// begins a new step.
+    /// </summary>
+    public static string[] FileSteps(params string[] paths)
+    {
+        var commands = string.Join("\n#\n", paths.Select(p =>
+            File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Data", p)).Replace("\r", "")));
+        return Regex.Split(commands, "^#.*$", RegexOptions.Multiline);
     }
 
     /// <summary>
