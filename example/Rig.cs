@@ -318,13 +318,13 @@ public class Rig
     {
         Sound = Go("SoundManager").AddComponent<SoundManager>();
         Sound.Data = ScriptableObject.CreateInstance<SoundData>();
-        var mixer = Sound.Data.Mixer = new AudioMixer("Mixer");
-        Sound.Data.Music = new AudioMixerGroup(mixer, "Music");
-        Sound.Data.UI = new AudioMixerGroup(mixer, "UI");
-        Sound.Data.Environment = new AudioMixerGroup(mixer, "Environment");
-        Sound.Data.Ambient = new AudioMixerGroup(mixer, "Ambient");
-        Sound.Data.Foley = new AudioMixerGroup(mixer, "Foley");
-        Sound.Data.SFX = new AudioMixerGroup(mixer, "SFX");
+        Sound.Data.Mixer = new AudioMixer();
+        Sound.Data.Music = new AudioMixerGroup("Music");
+        Sound.Data.UI = new AudioMixerGroup("UI");
+        Sound.Data.Environment = new AudioMixerGroup("Environment");
+        Sound.Data.Ambient = new AudioMixerGroup("Ambient");
+        Sound.Data.Foley = new AudioMixerGroup("Foley");
+        Sound.Data.SFX = new AudioMixerGroup("SFX");
         Sound.Music = new LevelMusic
         {
             Loops = new[] { new Sound { Clip = Clip(music) } },

@@ -11,7 +11,7 @@ using Yarn.Unity;
 public abstract class RulesBase : IDisposable
 {
     const string Nodes = "title: Yes\n---\n<<signal_yes>>\n===\ntitle: YesNo\n---\n<<signal_yes>>\n<<signal_no>>\n===\n" +
-        "title: Silent\n---\n<<wait 0.1>>\n===\ntitle: Twice\n---\n<<signal>>\n<<signal>>\n===\n";
+        "title: Silent\n---\n===\ntitle: Twice\n---\n<<signal>>\n<<signal>>\n===\n";
 
     protected readonly StringWriter Out = new StringWriter();
     protected Rig Rig;
@@ -37,11 +37,21 @@ public abstract class RulesBase : IDisposable
         {
             Rig = Rig.Build("Music_Probe");
             Probe = Rig.Director<RulesProbe>();
-            Rig.Dialogue.DialogueRunner.yarnProject = YarnProject.FromTexts(Nodes);
+            Rig.Dialogue.DialogueRunner.yarnProject = Script(Nodes);
             extra?.Invoke(Rig);
         };
         Host.LoadScene("RulesProbe");
         Host.Frame();
+    }
+
+    /// <summary>The project of one script, read from a folder as the game's own scripts are.</summary>
+    protected static YarnProject Script(string text)
+    {
+        var folder = Directory.CreateTempSubdirectory().FullName;
+        File.WriteAllText(Path.Combine(folder, "Script.yarn"), text);
+        var project = YarnProject.FromFolder(folder);
+        Directory.Delete(folder, true);
+        return project;
     }
 
     /// <summary>Shows the stages in this order and activates the first.</summary>

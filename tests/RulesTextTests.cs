@@ -140,7 +140,7 @@ public class RulesTextTests : RulesBase
             File.WriteAllText(LocalizationManager.TablePath, "Key,English [en],Czech [cs],German [de]\nyarn_proces/line_a,A: table,A: tabulka,A: Tabelle\nyarn_proces/line_b,,B: tabulka,\n");
             Host.Reset();
             var lines = new GameObject("Lines").AddComponent<I2LocalizedLineProvider>();
-            lines.YarnProject = YarnProject.FromTexts("title: T\n---\nA: skript #line:a\nB: skript #line:b\nC: skript #line:c\n===\n");
+            lines.YarnProject = Script("title: T\n---\nA: skript #line:a\nB: skript #line:b\nC: skript #line:c\n===\n");
             string Say(string id) => lines.GetLocalizedLine(new Yarn.Line { ID = "line:" + id }).RawText;
             LocalizationManager.CurrentLanguage = "Czech";
             Assert.Equal(new[] { "A: skript", "B: skript" }, new[] { Say("a"), Say("b") });

@@ -1,37 +1,15 @@
-// Stand-in for Animancer: plays a clip by keeping it as the current state with its speed (no animation is sampled).
-using System.Collections.Generic;
+// Stand-in for Animancer: playing a clip gives its state, whose speed can be set (no animation is sampled).
 using UnityEngine;
 
 namespace Animancer
 {
     public class AnimancerComponent : MonoBehaviour
     {
-        private readonly List<AnimancerState> _states = new List<AnimancerState>();
-
-        public AnimancerState CurrentState { get; private set; }
-
-        /// <summary>Makes the clip's state (one per clip) the current one and returns it.</summary>
-        public AnimancerState Play(AnimationClip clip)
-        {
-            var state = _states.Find(s => s.Clip == clip);
-            if (state == null)
-            {
-                state = new AnimancerState(clip);
-                _states.Add(state);
-            }
-            CurrentState = state;
-            return state;
-        }
+        public AnimancerState Play(AnimationClip clip) => new AnimancerState();
     }
 
     public class AnimancerState
     {
-        public AnimancerState(AnimationClip clip)
-        {
-            Clip = clip;
-        }
-
-        public AnimationClip Clip { get; }
         public float Speed { get; set; } = 1f;
     }
 }

@@ -18,8 +18,6 @@ namespace DG.Tweening
     public enum RotateMode
     {
         Fast,
-        FastBeyond360,
-        WorldAxisAdd,
         LocalAxisAdd
     }
 
@@ -35,18 +33,13 @@ namespace DG.Tweening
             return Value(null, () => getter(), v => setter(v), endValue, duration, Mathf.LerpUnclamped);
         }
 
-        public static Tweener To(DOGetter<Vector3> getter, DOSetter<Vector3> setter, Vector3 endValue, float duration)
-        {
-            return Value(null, () => getter(), v => setter(v), endValue, duration, Vector3.LerpUnclamped);
-        }
-
         public static Tweener To(DOGetter<Color> getter, DOSetter<Color> setter, Color endValue, float duration)
         {
             return Value(null, () => getter(), v => setter(v), endValue, duration, Color.LerpUnclamped);
         }
 
         /// <summary>Kills the tweens whose id or target is the given object; returns how many.</summary>
-        public static int Kill(object targetOrId, bool complete = false)
+        public static int Kill(object targetOrId)
         {
             var count = 0;
             if (targetOrId == null)
@@ -55,20 +48,18 @@ namespace DG.Tweening
             {
                 if (t.Active && (Equals(t.Id, targetOrId) || ReferenceEquals(t.Target, targetOrId)))
                 {
-                    t.Kill(complete);
+                    t.Kill();
                     count++;
                 }
             }
             return count;
         }
 
-        public static int KillAll(bool complete = false)
+        private static void KillAll()
         {
-            var all = _tweens.ToArray();
-            foreach (var t in all)
-                t.Kill(complete);
+            foreach (var t in _tweens)
+                t.Kill();
             _tweens.Clear();
-            return all.Length;
         }
 
         internal static Tweener Value<T>(object target, Func<T> get, Action<T> set, T endValue, float duration, Func<T, T, float, T> lerp)
@@ -120,7 +111,7 @@ namespace DG.Tweening
                     // warning, and the others go on.
                     try
                     {
-                        t.Advance(t.IsIndependentUpdate ? Time.unscaledDeltaTime : Time.deltaTime);
+                        t.Advance(Time.deltaTime);
                     }
                     catch (Exception e)
                     {
@@ -146,7 +137,6 @@ namespace DG.Tweening
         internal int Loops = 1;
         internal LoopType LoopKind;
         internal bool IsFrom;
-        internal bool IsIndependentUpdate;
         internal int CreatedFrame;
         internal TweenCallback OnUpdateCallback;
         internal TweenCallback OnCompleteCallback;
@@ -165,7 +155,6 @@ namespace DG.Tweening
 
         /// <summary>False once killed or completed.</summary>
         internal bool Active { get; set; } = true;
-        internal bool Completed { get; private set; }
 
         public void Kill(bool complete = false)
         {
@@ -223,7 +212,6 @@ namespace DG.Tweening
             OnUpdateCallback?.Invoke();
             if (done && Active)
             {
-                Completed = true;
                 Active = false;
                 OnCompleteCallback?.Invoke();
             }
@@ -253,7 +241,7 @@ namespace DG.Tweening
     {
         public static T SetEase<T>(this T t, Ease ease) where T : Tween
         {
-            t.EaseType = ease == Ease.Unset ? Ease.OutQuad : ease;
+            t.EaseType = ease;
             return t;
         }
 
@@ -285,13 +273,6 @@ namespace DG.Tweening
         public static T SetId<T>(this T t, object id) where T : Tween
         {
             t.Id = id;
-            return t;
-        }
-
-        /// <summary>True: advanced by unscaled time, so it runs while the game is paused.</summary>
-        public static T SetUpdate<T>(this T t, bool isIndependentUpdate) where T : Tween
-        {
-            t.IsIndependentUpdate = isIndependentUpdate;
             return t;
         }
 

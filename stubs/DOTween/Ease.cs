@@ -3,20 +3,19 @@ using System;
 
 namespace DG.Tweening
 {
-    // In, Out, InOut per family, in this order (EaseFunctions relies on it).
+    // In, Out, InOut per family, in this order (EaseFunctions relies on it); the values no script uses
+    // are left out.
     public enum Ease
     {
-        Unset,
-        Linear,
+        Linear = 1,
         InSine, OutSine, InOutSine,
         InQuad, OutQuad, InOutQuad,
         InCubic, OutCubic, InOutCubic,
-        InQuart, OutQuart, InOutQuart,
+        InQuart, InOutQuart = InQuart + 2,
         InQuint, OutQuint, InOutQuint,
-        InExpo, OutExpo, InOutExpo,
-        InCirc, OutCirc, InOutCirc,
-        InElastic, OutElastic, InOutElastic,
-        InBack, OutBack, InOutBack
+        InExpo, OutExpo,
+        InOutElastic = InExpo + 8,
+        OutBack = InOutElastic + 2
     }
 
     internal static class EaseFunctions
@@ -34,20 +33,13 @@ namespace DG.Tweening
                 return In(family, t);
             if (kind == 1)
                 return 1f - In(family, 1f - t);
-            // The symmetric halves, except elastic and back, whose in-out curves use their own constants.
+            // The symmetric halves, except elastic, whose in-out curve uses its own constants.
             if (ease == Ease.InOutElastic)
             {
                 var s = (float)Math.Sin((20f * t - 11.125f) * (2f * Math.PI / 4.5f));
                 return t < 0.5f
                     ? -(float)Math.Pow(2, 20f * t - 10f) * s / 2f
                     : (float)Math.Pow(2, -20f * t + 10f) * s / 2f + 1f;
-            }
-            if (ease == Ease.InOutBack)
-            {
-                const float c = BackOvershoot * 1.525f;
-                return t < 0.5f
-                    ? (float)(Math.Pow(2 * t, 2) * ((c + 1) * 2 * t - c)) / 2f
-                    : (float)(Math.Pow(2 * t - 2, 2) * ((c + 1) * (t * 2 - 2) + c) + 2) / 2f;
             }
             return t < 0.5f ? In(family, 2f * t) / 2f : 1f - In(family, 2f - 2f * t) / 2f;
         }
@@ -65,10 +57,6 @@ namespace DG.Tweening
                     return (float)Math.Pow(t, family + 1);
                 case 5:
                     return t <= 0f ? 0f : (float)Math.Pow(2, 10 * t - 10);
-                case 6:
-                    return 1f - (float)Math.Sqrt(1 - t * t);
-                case 7:
-                    return t <= 0f || t >= 1f ? t : -(float)(Math.Pow(2, 10 * t - 10) * Math.Sin((t * 10 - 10.75) * (2 * Math.PI / 3)));
                 default:
                     return t * t * ((BackOvershoot + 1) * t - BackOvershoot);
             }

@@ -7,32 +7,32 @@ namespace DG.Tweening
 {
     public static class ShortcutExtensions
     {
-        public static int DOKill(this Component target, bool complete = false)
+        public static int DOKill(this Component target)
         {
-            return DOTween.Kill(target, complete);
+            return DOTween.Kill(target);
         }
 
-        public static Tweener DOMove(this Transform target, Vector3 endValue, float duration, bool snapping = false)
+        public static Tweener DOMove(this Transform target, Vector3 endValue, float duration)
         {
             return Vec3(target, () => target.position, v => target.position = v, endValue, duration);
         }
 
-        public static Tweener DOMoveY(this Transform target, float endValue, float duration, bool snapping = false)
+        public static Tweener DOMoveY(this Transform target, float endValue, float duration)
         {
             return Float(target, () => target.position.y, v => target.position = With(target.position, 1, v), endValue, duration);
         }
 
-        public static Tweener DOLocalMove(this Transform target, Vector3 endValue, float duration, bool snapping = false)
+        public static Tweener DOLocalMove(this Transform target, Vector3 endValue, float duration)
         {
             return Vec3(target, () => target.localPosition, v => target.localPosition = v, endValue, duration);
         }
 
-        public static Tweener DOLocalMoveX(this Transform target, float endValue, float duration, bool snapping = false)
+        public static Tweener DOLocalMoveX(this Transform target, float endValue, float duration)
         {
             return Float(target, () => target.localPosition.x, v => target.localPosition = With(target.localPosition, 0, v), endValue, duration);
         }
 
-        public static Tweener DOLocalMoveY(this Transform target, float endValue, float duration, bool snapping = false)
+        public static Tweener DOLocalMoveY(this Transform target, float endValue, float duration)
         {
             return Float(target, () => target.localPosition.y, v => target.localPosition = With(target.localPosition, 1, v), endValue, duration);
         }
@@ -47,14 +47,15 @@ namespace DG.Tweening
             return target.DOScale(new Vector3(endValue, endValue, endValue), duration);
         }
 
+        // The game rotates the fast way only.
         public static Tweener DORotate(this Transform target, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast)
         {
-            return Rotate(target, false, endValue, duration, mode);
+            return Rotate(target, false, endValue, duration);
         }
 
-        public static Tweener DOLocalRotate(this Transform target, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast)
+        public static Tweener DOLocalRotate(this Transform target, Vector3 endValue, float duration)
         {
-            return Rotate(target, true, endValue, duration, mode);
+            return Rotate(target, true, endValue, duration);
         }
 
         public static Tweener DORotateQuaternion(this Transform target, Quaternion endValue, float duration)
@@ -77,7 +78,7 @@ namespace DG.Tweening
         }
 
         /// <summary>Shakes the local position back and forth around its start, fading out, vibrato times.</summary>
-        public static Tweener DOPunchPosition(this Transform target, Vector3 punch, float duration, int vibrato = 10, float elasticity = 1f, bool snapping = false)
+        public static Tweener DOPunchPosition(this Transform target, Vector3 punch, float duration, int vibrato)
         {
             return Offset(target, duration, e => punch * ((float)Math.Sin(e * vibrato * Math.PI) * (1f - e)));
         }
@@ -94,7 +95,7 @@ namespace DG.Tweening
             });
         }
 
-        public static Tweener DOAnchorPosY(this RectTransform target, float endValue, float duration, bool snapping = false)
+        public static Tweener DOAnchorPosY(this RectTransform target, float endValue, float duration)
         {
             return Float(target, () => target.anchoredPosition.y, v => target.anchoredPosition = new Vector2(target.anchoredPosition.x, v), endValue, duration);
         }
@@ -107,11 +108,6 @@ namespace DG.Tweening
         public static Tweener DOFade(this Graphic target, float endValue, float duration)
         {
             return Float(target, () => target.color.a, v => target.color = Alpha(target.color, v), endValue, duration);
-        }
-
-        public static Tweener DOColor(this SpriteRenderer target, Color endValue, float duration)
-        {
-            return DOTween.Value(target, () => target.color, v => target.color = v, endValue, duration, Color.LerpUnclamped);
         }
 
         public static Tweener DOFade(this SpriteRenderer target, float endValue, float duration)
@@ -144,26 +140,19 @@ namespace DG.Tweening
             return DOTween.Value(target, get, set, endValue, duration, Vector3.LerpUnclamped);
         }
 
-        private static Tweener Rotate(Transform target, bool local, Vector3 endValue, float duration, RotateMode mode)
+        private static Tweener Rotate(Transform target, bool local, Vector3 endValue, float duration)
         {
-            var start = Quaternion.identity;
             var startEuler = Vector3.zero;
             var delta = endValue;
             var tween = new Tweener(target, duration);
             tween.Begin = () =>
             {
-                start = local ? target.localRotation : target.rotation;
-                startEuler = start.eulerAngles;
-                if (mode == RotateMode.Fast)
-                    delta = new Vector3(Mathf.DeltaAngle(startEuler.x, endValue.x), Mathf.DeltaAngle(startEuler.y, endValue.y), Mathf.DeltaAngle(startEuler.z, endValue.z));
-                else if (mode == RotateMode.FastBeyond360)
-                    delta = endValue - startEuler;
+                startEuler = (local ? target.localRotation : target.rotation).eulerAngles;
+                delta = new Vector3(Mathf.DeltaAngle(startEuler.x, endValue.x), Mathf.DeltaAngle(startEuler.y, endValue.y), Mathf.DeltaAngle(startEuler.z, endValue.z));
             };
             tween.Apply = e =>
             {
-                var rotation = mode == RotateMode.WorldAxisAdd ? Quaternion.Euler(delta * e) * start
-                    : mode == RotateMode.LocalAxisAdd ? start * Quaternion.Euler(delta * e)
-                    : Quaternion.Euler(startEuler + delta * e);
+                var rotation = Quaternion.Euler(startEuler + delta * e);
                 if (local)
                     target.localRotation = rotation;
                 else

@@ -8,22 +8,18 @@ namespace TMPro
     [Flags]
     public enum TMP_VertexDataUpdateFlags
     {
-        None = 0,
-        Vertices = 1,
-        Colors32 = 16,
-        All = 255
+        Colors32 = 16
     }
 
     /// <summary>
-    /// Each glyph is fontSize * 0.5 wide and fontSize high, laid out from the rect's top-left corner
+    /// Each glyph is FontSize * 0.5 wide and FontSize high, laid out from the rect's top-left corner
     /// (local x from 0, y from 0 down), wrapping words at the rect's width. Spaces and line breaks
     /// take room but are invisible. Character i owns vertices 4i..4i+3 (bottom-left, top-left, top-right, bottom-right).
     /// </summary>
     public class TMP_Text : MaskableGraphic
     {
         [SerializeField] private string _text = string.Empty;
-        [SerializeField] private float _fontSize = 36f;
-        [SerializeField] private bool _enableWordWrapping = true;
+        private const float FontSize = 36f;
         [NonSerialized] private TMP_TextInfo _textInfo;
         [NonSerialized] private Bounds _textBounds;
         [NonSerialized] private bool _laidOut;
@@ -44,26 +40,6 @@ namespace TMPro
                     _shownThisFrame.Remove(this);
                     PrintShown();
                 }
-            }
-        }
-
-        public float fontSize
-        {
-            get => _fontSize;
-            set
-            {
-                _fontSize = value;
-                _laidOut = false;
-            }
-        }
-
-        public bool enableWordWrapping
-        {
-            get => _enableWordWrapping;
-            set
-            {
-                _enableWordWrapping = value;
-                _laidOut = false;
             }
         }
 
@@ -106,8 +82,6 @@ namespace TMPro
         public void UpdateVertexData(TMP_VertexDataUpdateFlags flags)
         {
             var info = textInfo.meshInfo[0];
-            if ((flags & TMP_VertexDataUpdateFlags.Vertices) != 0)
-                info.mesh.vertices = info.vertices;
             if ((flags & TMP_VertexDataUpdateFlags.Colors32) != 0)
                 info.mesh.colors32 = info.colors32;
         }
@@ -117,9 +91,8 @@ namespace TMPro
         private static readonly System.Collections.Generic.List<TMP_Text> _shownThisFrame = new System.Collections.Generic.List<TMP_Text>();
         private static bool _hooked;
 
-        protected override void OnEnable()
+        private void OnEnable()
         {
-            base.OnEnable();
             if (!_hooked)
             {
                 _hooked = true;
@@ -145,8 +118,8 @@ namespace TMPro
 
         private void EnsureLayout()
         {
-            // Laid out again when the text, size or width changed; a clone made by Instantiate gets its own text info.
-            if (!_laidOut || _textInfo == null || _textInfo.textComponent != this || (_enableWordWrapping && rectTransform.rect.width != _layoutWidth))
+            // Laid out again when the text or width changed; a clone made by Instantiate gets its own text info.
+            if (!_laidOut || _textInfo == null || _textInfo.textComponent != this || rectTransform.rect.width != _layoutWidth)
                 Layout();
         }
 
@@ -167,10 +140,10 @@ namespace TMPro
             }
             info.characterCount = count;
 
-            var glyphWidth = _fontSize * 0.5f;
-            var lineHeight = _fontSize;
+            var glyphWidth = FontSize * 0.5f;
+            var lineHeight = FontSize;
             _layoutWidth = rectTransform.rect.width;
-            var maxWidth = _enableWordWrapping ? _layoutWidth : 0f;
+            var maxWidth = _layoutWidth;
             float x = 0f, right = 0f;
             var line = 0;
             for (var i = 0; i < count; i++)
@@ -202,9 +175,7 @@ namespace TMPro
                 {
                     character = c,
                     isVisible = visible,
-                    vertexIndex = v,
-                    materialReferenceIndex = 0,
-                    lineNumber = line
+                    vertexIndex = v
                 };
                 if (c == '\n')
                 {
@@ -217,7 +188,6 @@ namespace TMPro
                     right = Math.Max(right, x);
             }
             var height = count > 0 ? (line + 1) * lineHeight : 0f;
-            info.lineCount = count > 0 ? line + 1 : 0;
             _textBounds = new Bounds(new Vector3(right / 2f, -height / 2f, 0f), new Vector3(right, height, 0f));
             _laidOut = true;
             FillColors();
@@ -242,7 +212,6 @@ namespace TMPro
     {
         public TMP_Text textComponent;
         public int characterCount;
-        public int lineCount;
         public TMP_CharacterInfo[] characterInfo = new TMP_CharacterInfo[0];
         public TMP_MeshInfo[] meshInfo = { new TMP_MeshInfo() };
 
@@ -257,8 +226,6 @@ namespace TMPro
         public char character;
         public bool isVisible;
         public int vertexIndex;
-        public int materialReferenceIndex;
-        public int lineNumber;
     }
 
     public class TMP_MeshInfo

@@ -10,7 +10,6 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour _owner;
-        internal IEnumerator _root;
         internal readonly Stack<IEnumerator> _stack = new Stack<IEnumerator>();
         internal bool _done;
         internal int _resumeFrame;
@@ -33,32 +32,6 @@ namespace UnityEngine
         public virtual void Reset() { }
     }
 
-    public sealed class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        private float _until = -1;
-
-        public WaitForSecondsRealtime(float time) { waitTime = time; }
-
-        public float waitTime { get; set; }
-
-        public override bool keepWaiting
-        {
-            get
-            {
-                if (_until < 0)
-                {
-                    _until = Time.realtimeSinceStartup + waitTime;
-                }
-                if (Time.realtimeSinceStartup < _until - 1e-4f)
-                {
-                    return true;
-                }
-                _until = -1;
-                return false;
-            }
-        }
-    }
-
     public sealed class WaitUntil : CustomYieldInstruction
     {
         private readonly Func<bool> _predicate;
@@ -68,22 +41,13 @@ namespace UnityEngine
         public override bool keepWaiting => !_predicate();
     }
 
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        private readonly Func<bool> _predicate;
-
-        public WaitWhile(Func<bool> predicate) { _predicate = predicate; }
-
-        public override bool keepWaiting => _predicate();
-    }
-
     internal static class Coroutines
     {
         private static readonly List<Coroutine> _running = new List<Coroutine>();
 
         internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine)
         {
-            var c = new Coroutine { _owner = owner, _root = routine };
+            var c = new Coroutine { _owner = owner };
             c._stack.Push(routine);
             _running.Add(c);
             Step(c);
@@ -168,17 +132,6 @@ namespace UnityEngine
             }
             _running.RemoveAll(c => c._done);
         }
-
-        internal static void Stop(Coroutine c)
-        {
-            if (c != null)
-            {
-                c._done = true;
-            }
-        }
-
-        internal static void Stop(MonoBehaviour owner, IEnumerator routine) =>
-            _running.ForEach(c => c._done |= ReferenceEquals(c._owner, owner) && c._root == routine);
 
         internal static void StopAll(MonoBehaviour owner) => _running.ForEach(c => c._done |= ReferenceEquals(c._owner, owner));
 

@@ -10,7 +10,7 @@ namespace UnityEngine
     {
         internal static readonly List<GameObject> Objects = new List<GameObject>();
         private static readonly List<Behaviour> _behaviours = new List<Behaviour>();
-        private static readonly List<(Object obj, float time)> _destroyQueue = new List<(Object, float)>();
+        private static readonly List<GameObject> _destroyQueue = new List<GameObject>();
         private static readonly Dictionary<(Type, string), MethodInfo> _messages = new Dictionary<(Type, string), MethodInfo>();
         internal static bool Deferring;
         internal static GameObject PrefabRoot;
@@ -201,62 +201,34 @@ namespace UnityEngine
             Host.LoadPendingScene();
         }
 
-        internal static void QueueDestroy(Object obj, float t) =>
-            _destroyQueue.Add((obj, t <= 0 ? float.NegativeInfinity : Time.time + t));
+        internal static void QueueDestroy(Object obj) => _destroyQueue.Add((GameObject)obj);
 
         private static void ProcessDestroys()
         {
-            while (true)
+            while (_destroyQueue.Count > 0)
             {
-                var due = _destroyQueue.FindAll(d => d.time <= Time.time + 1e-4f);
-                if (due.Count == 0)
+                var due = _destroyQueue.ToArray();
+                _destroyQueue.Clear();
+                foreach (var go in due)
                 {
-                    return;
-                }
-                _destroyQueue.RemoveAll(d => d.time <= Time.time + 1e-4f);
-                foreach (var d in due)
-                {
-                    DestroyNow(d.obj);
+                    DestroyNow(go);
                 }
             }
         }
 
-        internal static void DestroyNow(Object obj)
+        // The game destroys whole objects only.
+        internal static void DestroyNow(GameObject go)
         {
-            if (obj._isDestroyed)
+            if (go._isDestroyed)
             {
                 return;
             }
-            switch (obj)
+            if (go.activeInHierarchy)
             {
-                case GameObject go:
-                    if (go.activeInHierarchy)
-                    {
-                        Deactivate(go._transform);
-                    }
-                    go._transform._parent?._children.Remove(go._transform);
-                    DestroyTree(go._transform);
-                    break;
-                case Transform _:
-                    Debug.LogError("Destroying the transform component is not permitted. Destroy the GameObject instead.");
-                    break;
-                case Component c:
-                    if (c is Behaviour b)
-                    {
-                        if (b._live)
-                        {
-                            b._live = false;
-                            Send(b, "OnDisable");
-                        }
-                        Gone(b);
-                    }
-                    c._gameObject._components.Remove(c);
-                    c._isDestroyed = true;
-                    break;
-                default:
-                    obj._isDestroyed = true;
-                    break;
+                Deactivate(go._transform);
             }
+            go._transform._parent?._children.Remove(go._transform);
+            DestroyTree(go._transform);
         }
 
         private static void DestroyTree(Transform t)
@@ -302,7 +274,7 @@ namespace UnityEngine
                     DestroyNow(go);
                 }
             }
-            _destroyQueue.RemoveAll(d => d.obj._isDestroyed);
+            _destroyQueue.RemoveAll(go => go._isDestroyed);
             PrefabRoot = null;
         }
 
@@ -401,7 +373,7 @@ namespace UnityEngine
                 {
                     value = Activator.CreateInstance(ft);
                 }
-                else if (IsSerializableClass(ft) || typeof(Events.UnityEventBase).IsAssignableFrom(ft) && !ft.IsAbstract)
+                else if (IsSerializableClass(ft))
                 {
                     value = Activator.CreateInstance(ft, true);
                     InitFields(value, depth + 1);

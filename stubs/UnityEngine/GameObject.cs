@@ -11,8 +11,6 @@ namespace UnityEngine
         internal bool _activeSelf = true;
         private string _tag = "Untagged";
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name) : this(name, Type.EmptyTypes) { }
 
         public GameObject(string name, params Type[] components)
@@ -91,12 +89,9 @@ namespace UnityEngine
             }
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
             {
-                foreach (var needed in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
+                if (!req.m_Type0.IsAbstract && GetComponent(req.m_Type0) == null)
                 {
-                    if (needed != null && !needed.IsAbstract && GetComponent(needed) == null)
-                    {
-                        AddComponent(needed);
-                    }
+                    AddComponent(req.m_Type0);
                 }
             }
             var c = (Component)Activator.CreateInstance(type, true);
@@ -119,8 +114,6 @@ namespace UnityEngine
             component = GetComponent<T>();
             return component != null;
         }
-
-        public T[] GetComponents<T>() => _components.FindAll(c => c is T).ConvertAll(c => (T)(object)c).ToArray();
 
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
 
@@ -167,8 +160,6 @@ namespace UnityEngine
             }
             return false;
         }
-
-        public T GetComponentInParent<T>() => GetComponentInParent<T>(false);
 
         public T GetComponentInParent<T>(bool includeInactive)
         {

@@ -163,8 +163,6 @@ namespace UnityEngine
         public static float unscaledTime { get; private set; }
         public static int frameCount { get; private set; }
         public static float deltaTime => Host.FrameTime * timeScale;
-        public static float unscaledDeltaTime => Host.FrameTime;
-        public static float realtimeSinceStartup => unscaledTime;
 
         internal static void Advance()
         {
@@ -196,9 +194,6 @@ namespace UnityEngine
 
     public static class Application
     {
-        public static bool isPlaying => true;
-        public static bool isEditor => false;
-
         public static void Quit()
         {
             Host.Print("quit");
@@ -208,15 +203,10 @@ namespace UnityEngine
 
     public static class Debug
     {
-        public static bool isDebugBuild => true;
-
         public static void Log(object message) => Host.Print("log: " + message);
-        public static void Log(object message, Object context) => Log(message);
         public static void LogWarning(object message) => Host.Print("warning: " + message);
-        public static void LogWarning(object message, Object context) => LogWarning(message);
         public static void LogError(object message) => Host.Print("error: " + message);
         public static void LogError(object message, Object context) => LogError(message);
-        public static void LogException(Exception exception, Object context) => LogException(exception);
 
         // One line to the output; the stack trace goes to standard error for whoever debugs.
         public static void LogException(Exception exception)
@@ -237,15 +227,9 @@ namespace UnityEngine
 
 namespace UnityEngine.SceneManagement
 {
-    public struct Scene
-    {
-        public string name { get; internal set; }
-    }
-
     public static class SceneManager
     {
         // Takes effect at the end of the frame, as in the engine.
         public static void LoadScene(string sceneName) => Host.RequestScene(sceneName);
-        public static Scene GetActiveScene() => new Scene { name = Host.ActiveScene };
     }
 }

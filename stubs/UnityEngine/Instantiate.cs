@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine: Instantiate, which clones an object tree and points its inner references at the clone.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine.Events;
@@ -9,9 +8,6 @@ namespace UnityEngine
 {
     internal static class Cloner
     {
-        private static readonly MethodInfo _memberwiseClone =
-            typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic);
-
         private static readonly HashSet<Type> _engineCore = new HashSet<Type>
         {
             typeof(Object), typeof(Component), typeof(Behaviour), typeof(MonoBehaviour), typeof(Transform), typeof(RectTransform)
@@ -19,24 +15,11 @@ namespace UnityEngine
 
         private static readonly Dictionary<Type, FieldInfo[]> _fields = new Dictionary<Type, FieldInfo[]>();
 
-        internal static Object Instantiate(Object original, Transform parent, bool worldPositionStays, (Vector3, Quaternion)? pose)
+        // The original is a GameObject or one of its components; the clone is made a child of the parent.
+        internal static Object Instantiate(Object original, Transform parent)
         {
-            if (!original)
-            {
-                throw new ArgumentException("The Object you want to instantiate is null.");
-            }
             var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
-            GameObject source = original as GameObject ?? (original as Component)?.gameObject;
-            if (source == null)
-            {
-                Object copy = original.ShallowCopy();
-                copy.OnCloned();
-                copy.name = original.name + "(Clone)";
-                map[original] = copy;
-                FixFields(copy, map);
-                return copy;
-            }
-
+            GameObject source = original as GameObject ?? ((Component)original).gameObject;
             GameObject clone = CloneTree(source._transform, map);
             clone.name = source.name + "(Clone)";
             var parts = new List<object>(map.Values);
@@ -47,28 +30,7 @@ namespace UnityEngine
                     FixFields(c, map);
                 }
             }
-
-            Transform t = clone._transform;
-            if (pose.HasValue)
-            {
-                t.SetParent(parent, false);
-                t.rotation = pose.Value.Item2;
-                t.position = pose.Value.Item1;
-            }
-            else if (parent != null)
-            {
-                t.SetParent(parent, false);
-                if (worldPositionStays)
-                {
-                    t.rotation = source._transform.rotation;
-                    t.position = source._transform.position;
-                }
-            }
-            else
-            {
-                t.rotation = source._transform.rotation;
-                t.position = source._transform.position;
-            }
+            clone._transform.SetParent(parent, false);
 
             foreach (var part in parts)
             {
@@ -135,10 +97,11 @@ namespace UnityEngine
             }
         }
 
-        // Engine objects inside the tree map to their clones, containers and serialisable values are copied.
+        // Engine objects inside the tree map to their clones; an event gets its own list of listeners, empty
+        // as the listeners added by code are not copied.
         private static object CloneValue(object v, Dictionary<object, object> map)
         {
-            if (v == null || v is string || v.GetType().IsValueType)
+            if (v == null)
             {
                 return v;
             }
@@ -146,73 +109,7 @@ namespace UnityEngine
             {
                 return mapped;
             }
-            switch (v)
-            {
-                case Object _:
-                    return v;
-                case Delegate d:
-                    return RemapDelegate(d, o => o != null && map.TryGetValue(o, out var r) && o is Object ? r : o);
-                case UnityEventBase e:
-                    return map[v] = e.CloneRemapped(o => o != null && map.TryGetValue(o, out var r) && o is Object ? r : o);
-                case Array a when a.Rank == 1:
-                {
-                    var na = (Array)a.Clone();
-                    map[v] = na;
-                    if (!a.GetType().GetElementType().IsValueType)
-                    {
-                        for (int i = 0; i < na.Length; i++)
-                        {
-                            na.SetValue(CloneValue(a.GetValue(i), map), i);
-                        }
-                    }
-                    return na;
-                }
-                case IList list when v.GetType().IsGenericType && v.GetType().GetGenericTypeDefinition() == typeof(List<>):
-                {
-                    var nl = (IList)Activator.CreateInstance(v.GetType());
-                    map[v] = nl;
-                    foreach (var item in list)
-                    {
-                        nl.Add(CloneValue(item, map));
-                    }
-                    return nl;
-                }
-                case IDictionary dict when v.GetType().IsGenericType && v.GetType().GetGenericTypeDefinition() == typeof(Dictionary<,>):
-                {
-                    var nd = (IDictionary)Activator.CreateInstance(v.GetType());
-                    map[v] = nd;
-                    foreach (DictionaryEntry entry in dict)
-                    {
-                        nd[CloneValue(entry.Key, map)] = CloneValue(entry.Value, map);
-                    }
-                    return nd;
-                }
-            }
-            if (FieldInit.IsSerializableClass(v.GetType()))
-            {
-                object copy = _memberwiseClone.Invoke(v, null);
-                map[v] = copy;
-                FixFields(copy, map);
-                return copy;
-            }
-            return v;
-        }
-
-        internal static Delegate RemapDelegate(Delegate d, Func<object, object> remap)
-        {
-            if (d == null)
-            {
-                return null;
-            }
-            Delegate result = null;
-            foreach (var part in d.GetInvocationList())
-            {
-                object target = part.Target;
-                object nt = remap(target);
-                Delegate np = target != null && !ReferenceEquals(target, nt) ? Delegate.CreateDelegate(part.GetType(), nt, part.Method) : part;
-                result = Delegate.Combine(result, np);
-            }
-            return result;
+            return v is UnityEvent ? map[v] = Activator.CreateInstance(v.GetType()) : v;
         }
     }
 }

@@ -19,8 +19,6 @@ namespace UnityEngine
         internal virtual string GetName() => _name ?? "";
         internal virtual void SetName(string value) => _name = value;
 
-        public int GetInstanceID() => _instanceId;
-
         // Gives a clone its own identity and a live state; engine types with private collections copy them here.
         internal virtual void OnCloned()
         {
@@ -47,29 +45,15 @@ namespace UnityEngine
         public override int GetHashCode() => _instanceId;
         public override string ToString() => $"{name} ({GetType().FullName})";
 
-        public static void Destroy(Object obj) => Destroy(obj, 0f);
-
-        public static void Destroy(Object obj, float t)
+        public static void Destroy(Object obj)
         {
             if (obj)
             {
-                Engine.QueueDestroy(obj, t);
+                Engine.QueueDestroy(obj);
             }
         }
 
-        public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Instantiate(original, null, false, null);
-
-        public static T Instantiate<T>(T original, Transform parent) where T : Object =>
-            (T)Cloner.Instantiate(original, parent, false, null);
-
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object =>
-            (T)Cloner.Instantiate(original, parent, worldPositionStays, null);
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object =>
-            (T)Cloner.Instantiate(original, null, false, (position, rotation));
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object =>
-            (T)Cloner.Instantiate(original, parent, false, (position, rotation));
+        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Cloner.Instantiate(original, parent);
 
         public static T FindObjectOfType<T>() where T : Object => FindObjectOfType<T>(false);
 
@@ -90,7 +74,6 @@ namespace UnityEngine
 
     public class UnassignedReferenceException : SystemException
     {
-        public UnassignedReferenceException() { }
         public UnassignedReferenceException(string message) : base(message) { }
     }
 }

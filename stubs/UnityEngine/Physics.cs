@@ -8,8 +8,6 @@ namespace UnityEngine
     {
         public float fieldOfView { get; set; } = 60;
         public float nearClipPlane { get; set; } = 0.3f;
-        public float farClipPlane { get; set; } = 1000;
-        public Rect pixelRect => new Rect(0, 0, Screen.width, Screen.height);
         public int pixelWidth => Screen.width;
         public int pixelHeight => Screen.height;
         public float aspect => (float)pixelWidth / pixelHeight;
@@ -61,7 +59,6 @@ namespace UnityEngine
 
     public struct RaycastHit
     {
-        public Vector3 point { get; set; }
         public float distance { get; set; }
         public Collider collider { get; set; }
         public Transform transform => collider?.transform;
@@ -69,21 +66,20 @@ namespace UnityEngine
 
     public static class Physics
     {
-        public const int DefaultRaycastLayers = ~(1 << 2);
-
-        // The nearest enabled box collider of an active object on the mask that the ray meets.
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
+        // The nearest enabled box collider of an active object that the ray meets (the game puts no object on
+        // the layer that ray casts ignore).
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo)
         {
             hitInfo = default;
             foreach (var go in Engine.Objects)
             {
-                if ((layerMask & (1 << go.layer)) == 0 || !go.activeInHierarchy)
+                if (!go.activeInHierarchy)
                 {
                     continue;
                 }
                 foreach (var c in go._components)
                 {
-                    if (c is BoxCollider box && box.enabled && box.Hit(ray, out var hit) && hit.distance <= maxDistance
+                    if (c is BoxCollider box && box.enabled && box.Hit(ray, out var hit)
                         && (hitInfo.collider == null || hit.distance < hitInfo.distance))
                     {
                         hitInfo = hit;
@@ -124,7 +120,6 @@ namespace UnityEngine
     public class Collider : Component
     {
         public bool enabled { get; set; } = true;
-        public bool isTrigger { get; set; }
 
         // The world-space box around the collider; empty at the object's position while disabled.
         public Bounds bounds => enabled && gameObject.activeInHierarchy ? WorldBounds() : new Bounds(transform.position, Vector3.zero);
@@ -161,29 +156,15 @@ namespace UnityEngine
             {
                 return false;
             }
-            hit = new RaycastHit { point = ray.GetPoint(t), distance = t, collider = this };
+            hit = new RaycastHit { distance = t, collider = this };
             return true;
         }
     }
 
     public struct LayerMask
     {
-        private static readonly string[] _names = new string[32];
-
-        static LayerMask()
-        {
-            _names[0] = "Default";
-            _names[1] = "TransparentFX";
-            _names[2] = "Ignore Raycast";
-            _names[4] = "Water";
-            _names[5] = "UI";
-            _names[6] = "DragPlane";
-        }
-
-        public int value { get; set; }
-
-        public static implicit operator int(LayerMask mask) => mask.value;
-        public static implicit operator LayerMask(int value) => new LayerMask { value = value };
+        // The project's layers by number; -1 for a name that is none.
+        private static readonly string[] _names = { "Default", null, null, null, null, null, "DragPlane" };
 
         public static int NameToLayer(string layerName) => Array.IndexOf(_names, layerName);
     }

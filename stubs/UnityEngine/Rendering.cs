@@ -22,60 +22,35 @@ namespace UnityEngine
 
     public enum MaterialGlobalIlluminationFlags
     {
-        None = 0,
-        RealtimeEmissive = 1,
-        BakedEmissive = 2,
         EmissiveIsBlack = 4
     }
 
-    // Values by property id; a new material has the standard shader's _Color (white) and _EmissionColor (black).
+    // Colours by property id; a new material has the standard shader's _Color (white) and _EmissionColor
+    // (black). Nothing is drawn, so a keyword changes nothing.
     public class Material : Object
     {
-        private Dictionary<int, object> _values = new Dictionary<int, object>();
-        private HashSet<string> _keywords = new HashSet<string>();
+        private readonly Dictionary<int, Color> _colors = new Dictionary<int, Color>();
 
         public Material(Shader shader)
         {
-            this.shader = shader;
-            name = shader?.name ?? "";
-            SetColor("_Color", Color.white);
-            SetColor("_EmissionColor", Color.black);
+            name = shader.name;
+            SetColor(Shader.PropertyToID("_Color"), Color.white);
+            SetColor(Shader.PropertyToID("_EmissionColor"), Color.black);
         }
 
         public Material(Material source)
         {
-            shader = source.shader;
             name = source.name;
             globalIlluminationFlags = source.globalIlluminationFlags;
-            _values = new Dictionary<int, object>(source._values);
-            _keywords = new HashSet<string>(source._keywords);
+            _colors = new Dictionary<int, Color>(source._colors);
         }
 
-        public Shader shader { get; set; }
         public MaterialGlobalIlluminationFlags globalIlluminationFlags { get; set; }
 
-        public Color color
-        {
-            get => GetColor("_Color");
-            set => SetColor("_Color", value);
-        }
-
-        public bool HasColor(int id) => _values.TryGetValue(id, out var v) && v is Color;
-        public void SetColor(int id, Color value) => _values[id] = value;
-        public void SetColor(string name, Color value) => SetColor(Shader.PropertyToID(name), value);
-        public Color GetColor(int id) => _values.TryGetValue(id, out var v) && v is Color c ? c : default;
-        public Color GetColor(string name) => GetColor(Shader.PropertyToID(name));
-        public void SetFloat(string name, float value) => _values[Shader.PropertyToID(name)] = value;
-        public float GetFloat(string name) => _values.TryGetValue(Shader.PropertyToID(name), out var v) && v is float f ? f : 0;
-        public void EnableKeyword(string keyword) => _keywords.Add(keyword);
-        public bool IsKeywordEnabled(string keyword) => _keywords.Contains(keyword);
-
-        internal override void OnCloned()
-        {
-            base.OnCloned();
-            _values = new Dictionary<int, object>(_values);
-            _keywords = new HashSet<string>(_keywords);
-        }
+        public bool HasColor(int id) => _colors.ContainsKey(id);
+        public void SetColor(int id, Color value) => _colors[id] = value;
+        public Color GetColor(int id) => _colors.TryGetValue(id, out var c) ? c : default;
+        public void EnableKeyword(string keyword) { }
     }
 
     public class Mesh : Object
@@ -84,31 +59,12 @@ namespace UnityEngine
         public Color32[] colors32 { get; set; } = new Color32[0];
     }
 
-    public class Sprite : Object { }
-
     public class Renderer : Component
     {
         private Material[] _materials = new Material[0];
         private bool _instanced;
 
-        public bool enabled { get; set; } = true;
         public ShadowCastingMode shadowCastingMode { get; set; } = ShadowCastingMode.On;
-
-        public Material sharedMaterial
-        {
-            get => _materials.Length > 0 ? _materials[0] : null;
-            set => sharedMaterials = new[] { value };
-        }
-
-        public Material[] sharedMaterials
-        {
-            get => (Material[])_materials.Clone();
-            set
-            {
-                _materials = (Material[])value.Clone();
-                _instanced = false;
-            }
-        }
 
         // As the engine: reading materials gives this renderer its own copies.
         public Material[] materials
@@ -122,19 +78,15 @@ namespace UnityEngine
                 }
                 return (Material[])_materials.Clone();
             }
-            set => sharedMaterials = value;
         }
 
         public Material material
         {
-            get => materials.Length > 0 ? materials[0] : null;
-            set => sharedMaterial = value;
-        }
-
-        internal override void OnCloned()
-        {
-            base.OnCloned();
-            _instanced = false;
+            set
+            {
+                _materials = new[] { value };
+                _instanced = false;
+            }
         }
     }
 
@@ -146,7 +98,6 @@ namespace UnityEngine
 
     public class SpriteRenderer : Renderer
     {
-        public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;
     }
 
@@ -154,50 +105,21 @@ namespace UnityEngine
     {
         public float intensity { get; set; } = 1;
         public Color color { get; set; } = Color.white;
-        public float range { get; set; } = 10;
     }
 
-    // Plays from when it is enabled (play on awake) until stopped; Play and Stop take the child systems along.
+    // No particles are drawn, so playing changes nothing.
     public class ParticleSystem : Behaviour
     {
-        private bool _playing;
-
-        public bool playOnAwake { get; set; } = true;
-        public bool isPlaying => _playing;
-
-        private void OnEnable() => _playing = playOnAwake;
-        private void OnDisable() => _playing = false;
-
-        public void Play()
-        {
-            foreach (var ps in GetComponentsInChildren<ParticleSystem>(true))
-            {
-                ps._playing = ps.isActiveAndEnabled;
-            }
-        }
-
-        public void Stop()
-        {
-            foreach (var ps in GetComponentsInChildren<ParticleSystem>(true))
-            {
-                ps._playing = false;
-            }
-        }
+        public void Play() { }
     }
 
     public static class RenderSettings
     {
-        public static bool fog { get; set; }
         public static Color fogColor { get; set; }
-        public static float fogDensity { get; set; }
-        public static Color ambientLight { get; set; }
 
         internal static void Reset()
         {
-            fog = false;
             fogColor = new Color(0.5f, 0.5f, 0.5f);
-            fogDensity = 0.01f;
-            ambientLight = new Color(0.2f, 0.2f, 0.2f);
         }
     }
 
@@ -205,10 +127,11 @@ namespace UnityEngine
     {
         private static int _level;
 
-        public static string[] names => new[] { "High", "Medium" };
         public static int vSyncCount { get; set; }
         public static int GetQualityLevel() => _level;
-        public static void SetQualityLevel(int index, bool applyExpensiveChanges = true) => _level = Mathf.Clamp(index, 0, names.Length - 1);
+
+        // Two levels: 0 and 1.
+        public static void SetQualityLevel(int index) => _level = Mathf.Clamp(index, 0, 1);
 
         internal static void Reset()
         {
@@ -218,9 +141,8 @@ namespace UnityEngine
     }
 
     // Only its name is used (a `using static`).
-    public sealed class GraphicsBuffer
+    public static class GraphicsBuffer
     {
-        private GraphicsBuffer() { }
     }
 }
 
@@ -229,9 +151,7 @@ namespace UnityEngine.Rendering
     public enum ShadowCastingMode
     {
         Off,
-        On,
-        TwoSided,
-        ShadowsOnly
+        On
     }
 }
 

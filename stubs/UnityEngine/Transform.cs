@@ -1,11 +1,9 @@
 // Stand-in for the Unity engine: Transform (hierarchy, local and world pose) and RectTransform.
-using System;
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal Transform _parent;
         internal List<Transform> _children = new List<Transform>();
@@ -36,12 +34,6 @@ namespace UnityEngine
             set => _localScale = value;
         }
 
-        public Vector3 localEulerAngles
-        {
-            get => _localRotation.eulerAngles;
-            set => _localRotation = Quaternion.Euler(value);
-        }
-
         public Vector3 position
         {
             get => _parent == null ? GetLocalPosition() : _parent.TransformPoint(GetLocalPosition());
@@ -54,17 +46,7 @@ namespace UnityEngine
             set => localRotation = _parent == null ? value : Quaternion.Inverse(_parent.rotation) * value;
         }
 
-        public Vector3 eulerAngles
-        {
-            get => rotation.eulerAngles;
-            set => rotation = Quaternion.Euler(value);
-        }
-
         public Vector3 lossyScale => _parent == null ? _localScale : Vector3.Scale(_parent.lossyScale, _localScale);
-
-        public Vector3 forward => rotation * Vector3.forward;
-        public Vector3 right => rotation * Vector3.right;
-        public Vector3 up => rotation * Vector3.up;
 
         public Vector3 TransformPoint(Vector3 p)
         {
@@ -108,21 +90,11 @@ namespace UnityEngine
             }
         }
 
-        public void SetParent(Transform p) => SetParent(p, true);
-
         public void SetParent(Transform p, bool worldPositionStays)
         {
             if (p == _parent)
             {
                 return;
-            }
-            for (Transform t = p; t != null; t = t._parent)
-            {
-                if (t == this)
-                {
-                    Debug.LogError("Cannot make a transform a child of itself.");
-                    return;
-                }
             }
             bool wasActive = _gameObject.activeInHierarchy;
             Vector3 wp = position;
@@ -144,7 +116,6 @@ namespace UnityEngine
             }
         }
 
-        public int childCount => _children.Count;
         public Transform GetChild(int index) => _children[index];
 
         public Transform Find(string n)
@@ -160,8 +131,6 @@ namespace UnityEngine
             }
             return t;
         }
-
-        public IEnumerator GetEnumerator() => _children.ToArray().GetEnumerator();
 
         // Swaps a plain Transform for a RectTransform in place (the object became a UI object).
         internal static RectTransform MakeRect(GameObject go)

@@ -2,11 +2,9 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
-using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.Events;
 
@@ -36,13 +34,13 @@ namespace Yarn.Unity
 {
     /// <summary>
     /// Runs a dialogue in a coroutine: each line goes through the line provider to every view's RunLine,
-    /// then DismissLine once all have finished; options go to RunOptions; commands to their handlers
-    /// (built in: jump, stop, wait). At the end every view gets DialogueComplete, then onDialogueComplete fires.
+    /// then DismissLine once all have finished; options go to RunOptions; commands to their handlers.
+    /// At the end every view gets DialogueComplete, then onDialogueComplete fires.
     /// </summary>
     public class DialogueRunner : MonoBehaviour
     {
         public YarnProject yarnProject;
-        public DialogueViewBase[] dialogueViews = Array.Empty<DialogueViewBase>();
+        public DialogueViewBase[] dialogueViews;
         public LineProviderBehaviour lineProvider;
         public UnityEvent onDialogueComplete = new UnityEvent();
 
@@ -56,8 +54,7 @@ namespace Yarn.Unity
         public Dialogue Dialogue => _dialogue ??= new Dialogue(() => yarnProject);
 
         /// <summary>
-        /// The handler gets the command's words after its name, converted to its parameter types. If it
-        /// returns a Coroutine (or an IEnumerator, which is started) the dialogue waits for it to end.
+        /// If the handler returns a Coroutine (or an IEnumerator, which is started) the dialogue waits for it to end.
         /// </summary>
         public void AddCommandHandler(string commandName, Delegate handler)
         {
@@ -94,11 +91,8 @@ namespace Yarn.Unity
             IsDialogueRunning = true;
             CurrentNodeName = startNode;
             int run = ++_run;
-            if (lineProvider != null)
-            {
-                lineProvider.YarnProject = yarnProject;
-                lineProvider.PrepareForLines(yarnProject.LineIds);
-            }
+            lineProvider.YarnProject = yarnProject;
+            lineProvider.PrepareForLines(yarnProject.LineIds);
             foreach (var view in Views())
             {
                 view.DialogueStarted();
@@ -168,10 +162,7 @@ namespace Yarn.Unity
                 }
                 else if (instruction.Op == YarnOp.Options)
                 {
-                    var options = instruction.Ids.Select((id, i) => new DialogueOption
-                    {
-                        DialogueOptionID = i, TextID = id, Line = Localize(id), IsAvailable = true
-                    }).ToArray();
+                    var options = instruction.Ids.Select(id => new DialogueOption { Line = Localize(id) }).ToArray();
                     int chosen = -1;
                     foreach (var view in Views())
                     {
@@ -201,40 +192,15 @@ namespace Yarn.Unity
                 }
                 else
                 {
-                    var args = Regex.Matches(instruction.Text, "\"([^\"]*)\"|(\\S+)")
-                        .Select(m => m.Groups[1].Success ? m.Groups[1].Value : m.Value).ToArray();
-                    if (args[0] == "jump")
+                    var result = Dispatch(instruction.Text);
+                    if (result is IEnumerator routine)
                     {
-                        if (args.Length < 2 || !Dialogue.NodeExists(args[1]))
-                        {
-                            Debug.LogError("Cannot jump: no node " + (args.Length < 2 ? "given" : args[1]));
-                            break;
-                        }
-                        CurrentNodeName = args[1];
-                        node = yarnProject.Nodes[args[1]];
-                        pc = 0;
+                        result = StartCoroutine(routine);
                     }
-                    else if (args[0] == "stop")
-                    {
-                        break;
-                    }
-                    else if (args[0] == "wait" && args.Length > 1)
+                    if (result is Coroutine)
                     {
                         waited = true;
-                        yield return new WaitForSeconds(float.Parse(args[1], CultureInfo.InvariantCulture));
-                    }
-                    else
-                    {
-                        var result = Dispatch(args);
-                        if (result is IEnumerator routine)
-                        {
-                            result = StartCoroutine(routine);
-                        }
-                        if (result is Coroutine)
-                        {
-                            waited = true;
-                            yield return result;
-                        }
+                        yield return result;
                     }
                 }
             }
@@ -253,38 +219,17 @@ namespace Yarn.Unity
             }
         }
 
-        private object Dispatch(string[] args)
+        // The game's commands take no arguments.
+        private object Dispatch(string command)
         {
-            if (!_commands.TryGetValue(args[0], out var handler))
+            if (!_commands.TryGetValue(command, out var handler))
             {
-                Debug.LogError($"No command handler for <<{string.Join(" ", args)}>>; skipped");
-                return null;
-            }
-            var parameters = handler.GetType().GetMethod("Invoke").GetParameters();
-            var values = new object[parameters.Length];
-            for (int i = 0; i < parameters.Length; i++)
-            {
-                var type = parameters[i].ParameterType;
-                try
-                {
-                    values[i] = i + 1 < args.Length
-                        ? type.IsEnum ? Enum.Parse(type, args[i + 1], true) : Convert.ChangeType(args[i + 1], type, CultureInfo.InvariantCulture)
-                        : parameters[i].HasDefaultValue ? parameters[i].DefaultValue : throw new ArgumentException("too few arguments");
-                }
-                catch (Exception e) when (e is FormatException || e is ArgumentException || e is InvalidCastException)
-                {
-                    Debug.LogError($"Command <<{string.Join(" ", args)}>>: parameter {parameters[i].Name}: {e.Message}");
-                    return null;
-                }
-            }
-            if (args.Length - 1 > parameters.Length)
-            {
-                Debug.LogError($"Command <<{string.Join(" ", args)}>> takes {parameters.Length} arguments");
+                Debug.LogError($"No command handler for <<{command}>>; skipped");
                 return null;
             }
             try
             {
-                return handler.DynamicInvoke(values);
+                return handler.DynamicInvoke();
             }
             catch (TargetInvocationException e)
             {
@@ -295,13 +240,7 @@ namespace Yarn.Unity
 
         private LocalizedLine Localize(string id)
         {
-            var line = lineProvider != null
-                ? lineProvider.GetLocalizedLine(new Line { ID = id, Substitutions = Array.Empty<string>() })
-                : new LocalizedLine
-                {
-                    TextID = id, RawText = yarnProject.GetLocalization(null).GetLocalizedString(id),
-                    Metadata = yarnProject.lineMetadata.GetMetadata(id)
-                };
+            var line = lineProvider.GetLocalizedLine(new Line { ID = id, Substitutions = Array.Empty<string>() });
             var text = line.RawText ?? string.Empty;
             var substitutions = line.Substitutions ?? Array.Empty<string>();
             for (int i = 0; i < substitutions.Length; i++)
@@ -312,8 +251,7 @@ namespace Yarn.Unity
             return line;
         }
 
-        private DialogueViewBase[] Views() =>
-            (dialogueViews ?? Array.Empty<DialogueViewBase>()).Where(v => v != null && v.enabled).ToArray();
+        private DialogueViewBase[] Views() => dialogueViews.Where(v => v.enabled).ToArray();
 
         private static Action Once(Action action)
         {

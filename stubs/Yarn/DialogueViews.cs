@@ -110,12 +110,9 @@ namespace Yarn.Unity
         }
     }
 
+    /// <summary>The view hands back its index to onOptionSelected to choose it.</summary>
     public class DialogueOption
     {
-        /// <summary>What the view hands back to onOptionSelected to choose this option.</summary>
-        public int DialogueOptionID;
-        public string TextID;
         public LocalizedLine Line;
-        public bool IsAvailable;
     }
 }

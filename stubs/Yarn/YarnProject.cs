@@ -22,7 +22,6 @@ namespace Yarn.Unity
         /// <summary>Where the game's scripts are shipped: &lt;AppContext.BaseDirectory&gt;/Data/Dialogue.</summary>
         public static string DefaultFolder => Path.Combine(AppContext.BaseDirectory, "Data", "Dialogue");
 
-        public IEnumerable<string> NodeNames => Nodes.Keys;
         public IReadOnlyList<string> LineIds => _lineIds;
 
         /// <summary>All *.yarn files under the folder (default: DefaultFolder), in path order.</summary>
@@ -30,25 +29,10 @@ namespace Yarn.Unity
         {
             var files = Directory.GetFiles(folder ?? DefaultFolder, "*.yarn", SearchOption.AllDirectories);
             Array.Sort(files, StringComparer.Ordinal);
-            return FromFiles(files);
-        }
-
-        public static YarnProject FromFiles(IEnumerable<string> paths)
-        {
             var project = new YarnProject();
-            foreach (var path in paths)
+            foreach (var path in files)
             {
                 project.Parse(File.ReadAllText(path), Path.GetFileNameWithoutExtension(path));
-            }
-            return project;
-        }
-
-        public static YarnProject FromTexts(params string[] texts)
-        {
-            var project = new YarnProject();
-            for (int i = 0; i < texts.Length; i++)
-            {
-                project.Parse(texts[i], "text" + i);
             }
             return project;
         }
