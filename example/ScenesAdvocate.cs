@@ -123,12 +123,11 @@ public static partial class Scenes
         return hole;
     }
 
-    // A cabinet, fridge or bed, disabled until the small advocate hidden in it arrives.
+    // A cabinet, fridge or bed that a small advocate hides in.
     static DraggableObject Hideout(Rig rig, string name, StageName stage, Vector3 position, Vector3 size)
     {
         var container = rig.Obj(name, stage, position, size);
         container.Collider = container.GetComponent<Collider>();
-        container.SetEnabled(false);
         return container;
     }
 
