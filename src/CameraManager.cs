@@ -32,19 +32,12 @@ public class CameraManager : MonoBehaviour
 
     public void ChangeCameraAngle(CameraAngle angle, float time = 0.3f)
     {
-        var index = (int)angle;
-        if (index >= Poses.Length || Poses[index] == null)
-        {
-            Debug.LogError("No camera pose for " + angle);
-            return;
-        }
-
         // A running shake would later put the camera back where it started, so it ends first.
         _shake?.Kill(true);
         _move?.Kill();
         _rotate?.Kill();
 
-        var pose = Poses[index];
+        var pose = Poses[(int)angle];
         _restPosition = pose.position;
         _moving = true;
         _move = Cam.transform.DOMove(pose.position, time).SetEase(Ease.InOutSine).OnComplete(() => _moving = false);

@@ -6,16 +6,12 @@ using UnityEngine;
 /// </summary>
 public class CrazyTownLenkaAnim : MonoBehaviour
 {
-    public AnimatorTrigger Trigger = AnimatorTrigger.Idle2Trigger;
-
     /// <summary>
-    /// Run starts 2.4 s into PlayConfusionAnim, so the default lands on its camera shake at 3.8 s.
+    /// Run starts 2.4 s into PlayConfusionAnim, so the animation lands on its camera shake at 3.8 s.
     /// </summary>
-    public float Delay = 1.4f;
-
     public IEnumerator Run()
     {
-        yield return new WaitForSeconds(Delay);
-        GameManager.Instance.GetObjectByType(ObjectType.Lenka).PlayAnimation(Trigger);
+        yield return new WaitForSeconds(1.4f);
+        GameManager.Instance.GetObjectByType(ObjectType.Lenka).PlayAnimation(AnimatorTrigger.Idle2Trigger);
     }
 }

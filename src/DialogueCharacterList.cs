@@ -23,8 +23,7 @@ public class DialogueCharacterList
     /// </summary>
     public DraggableObject GetDraggable(string name)
     {
-        // The ToString check turns away numbers and comma lists, which TryParse also accepts.
-        if (string.IsNullOrEmpty(name) || !Enum.TryParse(name, out ObjectType type) || type.ToString() != name)
+        if (!Enum.TryParse(name, out ObjectType type))
             return null;
 
         if (_speakers.TryGetValue(type, out var speaker) && speaker != null)

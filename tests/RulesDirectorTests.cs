@@ -85,14 +85,13 @@ public class RulesDirectorTests : RulesBase
         Assert.Contains("error: No command handler for <<signal>>", Out.ToString());
     }
 
-    // A speaker is its ObjectType's character or stand-in; a number or unknown name is nobody, placed at the player.
+    // A speaker is its ObjectType's character or stand-in; an unknown name is nobody, placed at the player.
     [Fact]
     public void SpeakersByObjectTypeName()
     {
         LoadRig();
         var speakers = Rig.Dialogue.Characters;
         Assert.Same(Rig.Characters[ObjectType.Lenka], speakers.GetDraggable("Lenka"));
-        Assert.Null(speakers.GetDraggable("3"));
         Assert.Null(speakers.GetDraggable("Nobody"));
         var standIn = Rig.Obj("StandIn", StageName.Kitchen, Vector3.zero, Vector3.one);
         standIn.ObjectType = ObjectType.Lenka;

@@ -94,14 +94,12 @@ public class RulesStageTests : RulesBase
         Assert.Contains("sound: G_O_Room_shift", Out.ToString());
     }
 
-    // A missing camera pose is logged; a shake begun during a move ends at the move's target, not where it began.
+    // A shake begun during a move ends at the move's target, not where it began.
     [Fact]
     public void CameraShakeDuringMoveEndsAtTheTarget()
     {
         LoadRig();
         var camera = Rig.Camera;
-        camera.ChangeCameraAngle((CameraAngle)9);
-        Assert.Contains("error: No camera pose for 9", Out.ToString());
         camera.ChangeCameraAngle(CameraAngle.Zoomed, 0.1f);
         camera.CameraShake(0.5f, 0f, 0.3f);
         Host.Run(0.7f);
