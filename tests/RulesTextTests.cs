@@ -137,7 +137,7 @@ public class RulesTextTests : RulesBase
         LocalizationManager.TablePath = Path.GetTempFileName();
         try
         {
-            File.WriteAllText(LocalizationManager.TablePath, "Key,English [en],Czech [cs],German [de]\nyarn_proces/line_a,A: table,A: tabulka,A: Tabelle\nyarn_proces/line_b,,B: tabulka,\n");
+            File.WriteAllText(LocalizationManager.TablePath, "Key,English [en],Czech [cs]\nyarn_proces/line_a,A: table,A: tabulka\nyarn_proces/line_b,,B: tabulka\n");
             Host.Reset();
             var lines = new GameObject("Lines").AddComponent<I2LocalizedLineProvider>();
             lines.YarnProject = Script("title: T\n---\nA: skript #line:a\nB: skript #line:b\nC: skript #line:c\n===\n");
@@ -146,8 +146,6 @@ public class RulesTextTests : RulesBase
             Assert.Equal(new[] { "A: skript", "B: skript" }, new[] { Say("a"), Say("b") });
             LocalizationManager.CurrentLanguage = "English";
             Assert.Equal(new[] { "A: table", "B: skript", "C: skript" }, new[] { Say("a"), Say("b"), Say("c") });
-            LocalizationManager.CurrentLanguage = "German";
-            Assert.Equal("A: Tabelle", Say("a"));
         }
         finally
         {

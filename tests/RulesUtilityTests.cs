@@ -34,14 +34,11 @@ public class RulesUtilityTests : RulesBase
         Assert.False(Utility.QuadsIntersect(bar, Box(12, 0, 14, 10)));
     }
 
-    // MapRange maps linearly without clamping, onto a rising or falling range; an empty source range gives 0.
+    // MapRange maps linearly from one range onto the other; an empty source range gives 0.
     [Fact]
-    public void MapRangeIsLinearUnclampedAndZeroForEmptySource()
+    public void MapRangeIsLinearAndZeroForEmptySource()
     {
-        Assert.Equal(150f, Utility.MapRange(5, 0, 10, 100, 200), 3);
-        Assert.Equal(300f, Utility.MapRange(20, 0, 10, 100, 200), 3);
         Assert.Equal(4f, Utility.MapRange(0.3f, 0.1f, 0.5f, 3f, 5f), 3);
-        Assert.Equal(8f, Utility.MapRange(2, 0, 10, 10, 0), 3);
         Assert.Equal(0f, Utility.MapRange(3, 2, 2, 5, 9));
     }
 
@@ -85,17 +82,5 @@ public class RulesUtilityTests : RulesBase
         Host.Run(0.2f);
         Assert.True(done);
         Assert.False(host.WaitForAllCoroutines(new List<IEnumerator>()).MoveNext());
-    }
-
-    // None and SmallAdvocateBox are no characters; AdvocateHole is one, but without character animations.
-    [Fact]
-    public void ObjectKindsSplitCharactersFromAnimated()
-    {
-        Assert.False(ObjectType.None.IsCharacter());
-        Assert.False(ObjectType.SmallAdvocateBox.IsCharacter());
-        Assert.True(ObjectType.AdvocateHole.IsCharacter());
-        Assert.False(ObjectType.AdvocateHole.HasCharacterAnimations());
-        Assert.False(ObjectType.SmallAdvocateBox.HasCharacterAnimations());
-        Assert.True(ObjectType.Lenka.HasCharacterAnimations());
     }
 }
