@@ -32,11 +32,9 @@ namespace UnityEngine
         public bool Equals(Color o) => r.Equals(o.r) && g.Equals(o.g) && b.Equals(o.b) && a.Equals(o.a);
         public override bool Equals(object obj) => obj is Color c && Equals(c);
         public override int GetHashCode() => HashCode.Combine(r, g, b, a);
-        public override string ToString() =>
-            string.Format(System.Globalization.CultureInfo.InvariantCulture, "RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a);
     }
 
-    public struct Color32 : IEquatable<Color32>
+    public struct Color32
     {
         public byte r;
         public byte g;
@@ -49,11 +47,6 @@ namespace UnityEngine
         public static implicit operator Color32(Color c) => new Color32(ToByte(c.r), ToByte(c.g), ToByte(c.b), ToByte(c.a));
         public static implicit operator Color(Color32 c) => new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f);
         public static Color32 Lerp(Color32 x, Color32 y, float t) => Color.Lerp(x, y, t);
-
-        public bool Equals(Color32 o) => r == o.r && g == o.g && b == o.b && a == o.a;
-        public override bool Equals(object obj) => obj is Color32 c && Equals(c);
-        public override int GetHashCode() => HashCode.Combine(r, g, b, a);
-        public override string ToString() => $"RGBA({r}, {g}, {b}, {a})";
     }
 
     public struct Rect
@@ -66,8 +59,8 @@ namespace UnityEngine
         public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
         public Rect(Vector2 position, Vector2 size) : this(position.x, position.y, size.x, size.y) { }
 
-        public Vector2 position { get => new Vector2(x, y); set { x = value.x; y = value.y; } }
-        public Vector2 size { get => new Vector2(width, height); set { width = value.x; height = value.y; } }
+        public Vector2 position => new Vector2(x, y);
+        public Vector2 size => new Vector2(width, height);
         public float xMin => Math.Min(x, x + width);
         public float xMax => Math.Max(x, x + width);
         public float yMin => Math.Min(y, y + height);
@@ -76,9 +69,6 @@ namespace UnityEngine
         public bool Contains(Vector2 p) => p.x >= xMin && p.x < xMax && p.y >= yMin && p.y < yMax;
 
         public static Rect MinMaxRect(float xmin, float ymin, float xmax, float ymax) => new Rect(xmin, ymin, xmax - xmin, ymax - ymin);
-
-        public override string ToString() =>
-            $"(x:{Mathf.Fmt(x)}, y:{Mathf.Fmt(y)}, width:{Mathf.Fmt(width)}, height:{Mathf.Fmt(height)})";
     }
 
     public struct Bounds : IEquatable<Bounds>
@@ -88,13 +78,12 @@ namespace UnityEngine
 
         public Bounds(Vector3 center, Vector3 size) { _center = center; _extents = size * 0.5f; }
 
-        public Vector3 center { get => _center; set => _center = value; }
-        public Vector3 size { get => _extents * 2; set => _extents = value * 0.5f; }
-        public Vector3 extents { get => _extents; set => _extents = value; }
-        public Vector3 min { get => _center - _extents; set => SetMinMax(value, max); }
-        public Vector3 max { get => _center + _extents; set => SetMinMax(min, value); }
+        public Vector3 center => _center;
+        public Vector3 size => _extents * 2;
+        public Vector3 min => _center - _extents;
+        public Vector3 max => _center + _extents;
 
-        public void SetMinMax(Vector3 min, Vector3 max)
+        private void SetMinMax(Vector3 min, Vector3 max)
         {
             _extents = (max - min) * 0.5f;
             _center = min + _extents;
@@ -105,21 +94,17 @@ namespace UnityEngine
         public bool Equals(Bounds o) => _center.Equals(o._center) && _extents.Equals(o._extents);
         public override bool Equals(object obj) => obj is Bounds b && Equals(b);
         public override int GetHashCode() => HashCode.Combine(_center, _extents);
-        public static bool operator ==(Bounds a, Bounds b) => a.center == b.center && a.extents == b.extents;
+        public static bool operator ==(Bounds a, Bounds b) => a._center == b._center && a._extents == b._extents;
         public static bool operator !=(Bounds a, Bounds b) => !(a == b);
-        public override string ToString() => $"Center: {_center}, Extents: {_extents}";
     }
 
     public struct Ray
     {
-        private Vector3 _direction;
+        public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction.normalized; }
 
-        public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; _direction = direction.normalized; }
-
-        public Vector3 origin { get; set; }
-        public Vector3 direction { get => _direction; set => _direction = value.normalized; }
-        public Vector3 GetPoint(float distance) => origin + _direction * distance;
-        public override string ToString() => $"Origin: {origin}, Dir: {_direction}";
+        public Vector3 origin { get; }
+        public Vector3 direction { get; }
+        public Vector3 GetPoint(float distance) => origin + direction * distance;
     }
 
     public struct Plane

@@ -19,7 +19,6 @@ namespace UnityEngine
         public static event Action AfterLateUpdate;
         public static event Action SceneUnloading;
 
-        public static string ActiveScene { get; private set; }
         public static bool QuitRequested { get; internal set; }
 
         public static void Print(string line) => (Out ?? Console.Out).WriteLine(line);
@@ -45,7 +44,6 @@ namespace UnityEngine
             }
             Engine.UnloadScene();
             SceneUnloading?.Invoke();
-            ActiveScene = name;
             Print("scene: " + name);
             Engine.Deferring = true;
             try
@@ -100,7 +98,6 @@ namespace UnityEngine
             Engine.Clear();
             SceneUnloading?.Invoke();
             _pendingScene = null;
-            ActiveScene = null;
             QuitRequested = false;
             Time.Reset();
             Input.Reset();

@@ -66,8 +66,8 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public Vector2 position { get; set; }
-        public TouchPhase phase { get; set; }
+        public Vector2 position { get; }
+        public TouchPhase phase { get; }
     }
 
     // The keys the game reads, by the engine's numbers.

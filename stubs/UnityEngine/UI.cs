@@ -11,7 +11,7 @@ namespace UnityEngine
     [RequireComponent(typeof(RectTransform))]
     public sealed class Canvas : Behaviour
     {
-        public float scaleFactor { get; set; } = 1;
+        public float scaleFactor { get; } = 1;
         public Rect pixelRect => new Rect(0, 0, Screen.width, Screen.height);
 
         internal override void OnAdded() =>

@@ -36,7 +36,6 @@ namespace UnityEngine
         public bool Equals(Vector2 other) => x.Equals(other.x) && y.Equals(other.y);
         public override bool Equals(object obj) => obj is Vector2 v && Equals(v);
         public override int GetHashCode() => HashCode.Combine(x, y);
-        public override string ToString() => $"({Mathf.Fmt(x)}, {Mathf.Fmt(y)})";
     }
 
     public struct Vector3 : IEquatable<Vector3>
