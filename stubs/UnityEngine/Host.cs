@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
@@ -14,7 +13,7 @@ namespace UnityEngine
         public static TextWriter Out = Console.Out;
         public static readonly Dictionary<string, Action> Scenes = new Dictionary<string, Action>();
         private static string _pendingScene;
-        private static readonly Dictionary<Assembly, List<MethodInfo>> _initializers = new Dictionary<Assembly, List<MethodInfo>>();
+        private static List<MethodInfo> _initializers;
 
         public static event Action AfterLateUpdate;
         public static event Action SceneUnloading;
@@ -107,49 +106,14 @@ namespace UnityEngine
             RunInitializers();
         }
 
-        // The [RuntimeInitializeOnLoadMethod] methods of the assemblies built on the engine, loaded or referenced by them.
+        // The stand-ins' [RuntimeInitializeOnLoadMethod] methods, SubsystemRegistration first (the game has none).
         private static void RunInitializers()
         {
-            string stubs = typeof(Host).Assembly.GetName().Name;
-            bool OnEngine(Assembly a) => a.GetName().Name == stubs || a.GetReferencedAssemblies().Any(r => r.Name == stubs);
-            var found = AppDomain.CurrentDomain.GetAssemblies().Where(OnEngine).ToList();
-            for (int i = 0; i < found.Count; i++)
-            {
-                foreach (var r in found[i].GetReferencedAssemblies())
-                {
-                    if (found.Any(a => a.GetName().Name == r.Name) || r.Name.StartsWith("System") || r.Name.StartsWith("Microsoft"))
-                    {
-                        continue;
-                    }
-                    try
-                    {
-                        var a = Assembly.Load(r);
-                        if (OnEngine(a))
-                        {
-                            found.Add(a);
-                        }
-                    }
-                    catch (Exception)
-                    {
-                        // not loadable here, so none of its methods can run either
-                    }
-                }
-            }
-            if (!found.SequenceEqual(_initializers.Keys))
-            {
-                _initializers.Clear();
-                foreach (var a in found)
-                {
-                    _initializers[a] = a.GetTypes()
-                        .SelectMany(t => t.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                        .Where(m => m.IsDefined(typeof(RuntimeInitializeOnLoadMethodAttribute)) && m.GetParameters().Length == 0).ToList();
-                }
-            }
-            var methods = _initializers.Values.SelectMany(m => m);
-            foreach (var m in methods.OrderBy(m => 4 - (int)m.GetCustomAttribute<RuntimeInitializeOnLoadMethodAttribute>().loadType))
-            {
-                m.Invoke(null, null);
-            }
+            _initializers ??= typeof(Host).Assembly.GetTypes()
+                .SelectMany(t => t.GetMethods(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                .Where(m => m.IsDefined(typeof(RuntimeInitializeOnLoadMethodAttribute)))
+                .OrderBy(m => 4 - (int)m.GetCustomAttribute<RuntimeInitializeOnLoadMethodAttribute>().loadType).ToList();
+            _initializers.ForEach(m => m.Invoke(null, null));
         }
     }
 
