@@ -121,7 +121,6 @@ namespace UnityEngine
     {
         public static float timeScale { get; set; } = 1f;
         public static float time { get; private set; }
-        public static float unscaledTime { get; private set; }
         public static int frameCount { get; private set; }
         public static float deltaTime => Host.FrameTime * timeScale;
 
@@ -129,13 +128,12 @@ namespace UnityEngine
         {
             frameCount++;
             time += deltaTime;
-            unscaledTime += Host.FrameTime;
         }
 
         internal static void Reset()
         {
             timeScale = 1;
-            time = unscaledTime = 0;
+            time = 0;
             frameCount = 0;
         }
     }
