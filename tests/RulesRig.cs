@@ -12,6 +12,8 @@ public abstract class RulesBase : IDisposable
 {
     const string Nodes = "title: Yes\n---\n<<signal_yes>>\n===\ntitle: YesNo\n---\n<<signal_yes>>\n<<signal_no>>\n===\n" +
         "title: Silent\n---\n===\ntitle: Twice\n---\n<<signal>>\n<<signal>>\n===\n";
+    // Read once: a project is not changed by the dialogues it runs.
+    static YarnProject _nodes;
 
     protected readonly StringWriter Out = new StringWriter();
     protected Rig Rig;
@@ -37,7 +39,7 @@ public abstract class RulesBase : IDisposable
         {
             Rig = Rig.Build("Music_Probe");
             Probe = Rig.Director<RulesProbe>();
-            Rig.Dialogue.DialogueRunner.yarnProject = Script(Nodes);
+            Rig.Dialogue.DialogueRunner.yarnProject = _nodes ??= Script(Nodes);
             extra?.Invoke(Rig);
         };
         Host.LoadScene("RulesProbe");
