@@ -53,6 +53,7 @@ public class DraggableObject : MonoBehaviour
     private bool _materialsInited;
 
     private Tweener _glowTween;
+    private float _glowIntensity;
 
     public bool WalkInProgress { get; private set; }
 
@@ -63,9 +64,11 @@ public class DraggableObject : MonoBehaviour
     public FollowerObject Follower => _follower;
 
     /// <summary>
-    /// DOTween ids are global, so this id is shared by every DraggableObject's walk tweens.
+    /// DOTween ids are global, so each DraggableObject's walk tweens get an id of their own.
     /// </summary>
-    private const int WalkTweenId = 789;
+    private readonly object WalkTweenId = new object();
+    // Counts StopWalk calls, so a walk coroutine that was stopped ends at its next wait.
+    private int _walkStops;
     public bool DontResetAnimationsOnDeselect = false;
     
     public Vector3 DefaultPos => _defaultPosition;
@@ -266,9 +269,9 @@ public class DraggableObject : MonoBehaviour
 
         // The old tween is killed so two tweens never write the emission at once.
         _glowTween?.Kill();
-        _glowTween = DOTween.To(() => intensity, a =>
+        _glowTween = DOTween.To(() => _glowIntensity, a =>
         {
-            intensity = a;
+            _glowIntensity = a;
             SetGlowInternal(a);
         }, intensity, time).SetEase(Ease.InOutCubic);
     }
@@ -491,6 +494,7 @@ public class DraggableObject : MonoBehaviour
     
 
     public void StopWalk() {
+        _walkStops++;
         WalkInProgress = false;
         DOTween.Kill(WalkTweenId);
         Animator.ResetTrigger((int)AnimatorTrigger.WalkTrigger);
@@ -502,6 +506,7 @@ public class DraggableObject : MonoBehaviour
             Debug.LogWarning("first stop walk!");
             StopWalk();
         }
+        var walkStops = _walkStops;
         // Reparented first so localPosition and targetPosition are both in stage space.
         transform.parent = targetStage.transform;
 
@@ -531,6 +536,8 @@ public class DraggableObject : MonoBehaviour
         
         // Waits out the 0.3 s turn before walking.
         yield return new WaitForSeconds(.3f);
+        if (walkStops != _walkStops)
+            yield break;
         
         Animator.SetTrigger((int)AnimatorTrigger.WalkTrigger);
 
@@ -540,11 +547,15 @@ public class DraggableObject : MonoBehaviour
         transform.DOLocalMove(targetPosition, time).SetEase(Ease.Linear).SetId(WalkTweenId);
 
         yield return new WaitForSeconds(time);
+        if (walkStops != _walkStops)
+            yield break;
         Animator.SetTrigger((int)AnimatorTrigger.IdleTrigger);
 
         transform.DORotateQuaternion(DefaultRotation, .3f).SetId(WalkTweenId);
         
         yield return new WaitForSeconds(.3f);
+        if (walkStops != _walkStops)
+            yield break;
 
         Animator.SetTrigger((int)AnimatorTrigger.IdleTrigger);
         targetStage.AddDraggable(this);

@@ -16,6 +16,7 @@ public class FollowerObject : MonoBehaviour
     
     private Stage _targetStage;
     private bool _inited;
+    private float _originalAnimSpeed = 1f;
 
 
     public void Init(GameManager gameManager)
@@ -49,6 +50,8 @@ public class FollowerObject : MonoBehaviour
         if (_draggable.WalkInProgress) {
             StopAllCoroutines();
             _draggable.StopWalk();
+            // The stopped routine never restored the animator speed, so it is restored here.
+            _draggable.Animator.speed = _originalAnimSpeed;
         }
         _targetStage = _stageManager.ActiveStage;
 
@@ -62,12 +65,12 @@ public class FollowerObject : MonoBehaviour
         // Sets DefaultRotation after one second, so only walks longer than that end facing the
         // snap point's rotation.
         StartCoroutine(SetRotationRoutine(targetPoint.transform.localRotation));
-        var originalAnimSepeed = _draggable.Animator.speed;
-        // Animator runs at AnimSpeed when Speed exceeds 1; if the routine is stopped, the restore
-        // below never runs.
+        _originalAnimSpeed = _draggable.Animator.speed;
+        // Animator runs at AnimSpeed when Speed exceeds 1; if the routine is stopped, Update
+        // restores it.
         _draggable.Animator.speed = Speed > 1 ? AnimSpeed : 1f;
         yield return _draggable.WalkTo(_stageManager.ActiveStage, targetPoint.transform.localPosition, Speed);
-        _draggable.Animator.speed = originalAnimSepeed;
+        _draggable.Animator.speed = _originalAnimSpeed;
         // Makes the new spot the default for later returns.
         _draggable.SaveTransform();
     }

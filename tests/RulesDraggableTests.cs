@@ -131,6 +131,58 @@ public class RulesDraggableTests : RulesBase
         Assert.False(Lenka.Disabled);
     }
 
+    // A new walk ends the walk it stops at once, and stops no other character's walk.
+    [Fact]
+    public void NewWalkEndsTheOldWalkOnly()
+    {
+        Load();
+        Show(StageName.Kitchen);
+        var kitchen = Rig[StageName.Kitchen];
+        Rig.Manager.SetCharacter(ObjectType.Lenka, StageName.Kitchen);
+        Rig.Manager.SetCharacter(ObjectType.Player, StageName.Kitchen);
+        var lenkaTarget = Lenka.transform.localPosition + new Vector3(2, 0, 0);
+        var start = Player.transform.localPosition;
+        Probe.StartCoroutine(Lenka.WalkTo(kitchen, lenkaTarget, 2f));
+        Probe.StartCoroutine(Player.WalkTo(kitchen, start + new Vector3(1, 0, 0), 1f));
+        Host.Run(0.5f);
+        Probe.StartCoroutine(Player.WalkTo(kitchen, start - new Vector3(2, 0, 0), 1f));
+        Host.Run(1.5f);
+        Assert.True(Player.WalkInProgress && Player.Disabled);
+        Near(lenkaTarget, Lenka.transform.localPosition);
+        Host.Run(1.5f);
+        Near(start - new Vector3(2, 0, 0), Player.transform.localPosition);
+    }
+
+    // A follower whose walk a stage change cuts short keeps the animator speed it had before walking.
+    [Fact]
+    public void FollowerCutShortKeepsItsAnimatorSpeed()
+    {
+        Load();
+        Show(StageName.Kitchen, StageName.Hallway, StageName.RoomMissB);
+        Rig.Manager.SetCharacter(ObjectType.Lenka, StageName.Kitchen);
+        Lenka.Follower.StartFollowing();
+        Rig.StageManager.ActivateStage(StageName.Hallway);
+        Host.Run(0.5f);
+        Assert.Equal(1.4f, Lenka.Animator.speed);
+        Rig.StageManager.ActivateStage(StageName.RoomMissB);
+        Host.Run(8f);
+        Assert.False(Lenka.WalkInProgress);
+        Assert.Equal(1f, Lenka.Animator.speed);
+    }
+
+    // SetGlow fades from the glow shown now to the new strength over its time.
+    [Fact]
+    public void SetGlowFadesFromTheGlowShown()
+    {
+        Load();
+        float Glow() => Box.GetComponent<Renderer>().materials[0].GetColor(Shader.PropertyToID("_EmissionColor")).b;
+        Box.SetGlow(GlowStrength.High, 1f);
+        Host.Run(0.5f);
+        Assert.InRange(Glow(), 0.6f, 1.2f);
+        Host.Run(0.6f);
+        Assert.Equal(2.35f * 191 / 255, Glow(), 3);
+    }
+
     // The front quad is the collider's -z face from top-left round, measured with the collider off, and moves along.
     [Fact]
     public void FrontQuadComesFromTheColliderFace()
