@@ -241,8 +241,8 @@ public class ExecutionDirector : Director
                 
                 // Guard1 drops after 1.3 s and Guard2 after 1.5 s. Only Guard2's landing schedules
                 // the idle look, so both switch to idle 1 s after the last landing.
-                g1.transform.DOMove(g1.transform.localPosition + (Vector3.down * (5 + offset)), 0.8f).SetEase(Ease.InCubic).SetDelay(1.3f).OnComplete(() => g1.PlayAnimation(AnimatorTrigger.LandTrigger));
-                g2.transform.DOMove(g2.transform.localPosition + (Vector3.down * (5 + offset)), 0.8f).SetEase(Ease.InCubic).SetDelay(1.5f).OnComplete(() => {
+                g1.transform.DOLocalMove(g1.transform.localPosition + (Vector3.down * (5 + offset)), 0.8f).SetEase(Ease.InCubic).SetDelay(1.3f).OnComplete(() => g1.PlayAnimation(AnimatorTrigger.LandTrigger));
+                g2.transform.DOLocalMove(g2.transform.localPosition + (Vector3.down * (5 + offset)), 0.8f).SetEase(Ease.InCubic).SetDelay(1.5f).OnComplete(() => {
                     LookAfterDelay();
                     
                     g2.PlayAnimation(AnimatorTrigger.LandTrigger);

@@ -3,6 +3,7 @@
 using System;
 using System.Linq;
 using System.Text.RegularExpressions;
+using UnityEngine;
 using Xunit;
 
 public class LenkaChapterTests
@@ -110,6 +111,31 @@ public class LenkaChapterTests
             "sound: G_O_Door_open_K", "text: They led him silently through the town", "text: There he had to kneel.",
             "sound: E_O_Kneel_down", "text: The trial was over. The file was closed.", "sound: Music_FinalTitle",
             "text: The End", "text: after Franz Kafka", "scene: ClearScene");
+    }
+
+    // Job 27: the guards drop onto the execution ground inside the characters' wrapper, wherever the scene puts it.
+    [Fact]
+    public void ExecutionGuardsLandInTheirWrapper()
+    {
+        Scenes.Register();
+        var build = Host.Scenes["Execution"];
+        Host.Scenes["Execution"] = () =>
+        {
+            build();
+            UnityEngine.Object.FindObjectOfType<ExecutionDirector>().CharactersWrapper.position = new Vector3(3, 0, 0);
+        };
+        Scenes.Ending = "Advocate,Postponed";
+        Host.Out = System.IO.TextWriter.Null;
+        var session = new Session("Execution");
+        foreach (var line in Play.FileSteps("Lenka/Execution.txt")[0].Split("wait 14")[0].Split('\n'))
+        {
+            session.Execute(line);
+        }
+        session.Execute("wait 14");
+        Host.Out = Console.Out;
+        var guard = GameManager.Instance.GetObjectByType(ObjectType.Guard1).transform.localPosition;
+        Assert.Equal(-0.7f, guard.x, 3);
+        Assert.Equal(-1.82f, guard.y, 3);
     }
 
     // Plays the first `count` steps of a command file, starting with an ending as Program.cs does.
