@@ -168,7 +168,10 @@ public class SoundManager : MonoBehaviour {
     public void EndPrologueMusic() {
         _prologueMusicSource.DOFade(0f, PrologueMusic.FadeOutTime).SetEase(Ease.Linear);
         _prologueAmbientSource.DOFade(0f, PrologueMusic.FadeOutTime).SetEase(Ease.Linear);
-        _prologueMusicSource.PlayOneShot(PrologueMusic.End.Clip, PrologueMusic.End.Volume);
+        // The end cue gets a source of its own, since the loop's source fades to silence.
+        var endSource = _prologueMusicSource.gameObject.AddComponent<AudioSource>();
+        endSource.outputAudioMixerGroup = Data.Music;
+        endSource.PlayOneShot(PrologueMusic.End.Clip, PrologueMusic.End.Volume);
         
     } 
 
