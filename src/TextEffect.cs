@@ -53,6 +53,7 @@ public class TextEffect : MonoBehaviour
 
         _partsProgress = new float[ _parts ];
         _isAnimating = true;
+        _tweenOut = false;
         _textInfo = _textComponent.textInfo;
         // Only the first submesh is read, and its vertex y values are kept as the rest positions.
         var orgVertices = _textInfo.meshInfo[ 0 ].vertices;
@@ -101,7 +102,8 @@ public class TextEffect : MonoBehaviour
     {
         // Snap every part to 1 and redraw once before clearing the flag. LateUpdate does nothing
         // once _isAnimating is false.
-        for ( int i = 0; i < _partsProgress.Length; i++ )
+        // A single word leaves no parts (null), since it was never animated.
+        for ( int i = 0; i < _partsProgress?.Length; i++ )
             _partsProgress[ i ] = 1;
         DOTween.Kill( ID );
         LateUpdate();
@@ -115,6 +117,8 @@ public class TextEffect : MonoBehaviour
         if ( _tweenOut )
         {
             TweenOutUpdate();
+            // The fade-out ends once part 0 has been drawn fully clear.
+            _isAnimating = _partsProgress[ 0 ] > 0;
             return;
         }
         TweenInUpdate();

@@ -45,7 +45,7 @@ public class RulesTextTests : RulesBase
         Assert.InRange(Alpha(text, 14), 250, 255);
     }
 
-    // A single word takes its colour at once, and AnimOut fades the whole text in 0.2 s.
+    // A single word takes its colour at once, StopAnim has nothing to stop, and AnimOut fades the whole text in 0.2 s.
     [Fact]
     public void TextEffectShowsASingleWordAtOnce()
     {
@@ -53,12 +53,13 @@ public class RulesTextTests : RulesBase
         effect.AnimIn(Color.white);
         Assert.False(effect.IsAnimating);
         Assert.Equal(1f, text.color.a);
+        effect.StopAnim();
         effect.AnimOut();
         Host.Run(0.25f);
         Assert.Equal(0f, text.color.a, 3);
     }
 
-    // StopAnim puts every part in place at full colour at once; AnimOut then fades all letters together.
+    // StopAnim puts every part in place at full colour at once; AnimOut then fades all letters together; AnimIn fades in again.
     [Fact]
     public void TextEffectStopSnapsAndOutFadesAll()
     {
@@ -76,6 +77,10 @@ public class RulesTextTests : RulesBase
         Assert.InRange(Alpha(text, 0), 1, 254);
         Host.Run(0.15f);
         Assert.Equal(0, Alpha(text, 14));
+        effect.AnimIn(Color.white);
+        Host.Frame();
+        Assert.Equal(0, Alpha(text, 14));
+        Assert.Equal(255, Alpha(text, 0));
     }
 
     // Each term is a page; a tap mid-animation only completes it, the next turns it; then the player lands, music starts.
