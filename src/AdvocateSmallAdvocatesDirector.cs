@@ -40,6 +40,7 @@ public class AdvocateSmallAdvocatesDirector : Director
     private Vector3 Hole2Position;
     private int _counterH1 = 0;
     private int _counterH2 = 0;
+    private bool _bedAdvocateFreed;
 
     public override IEnumerator Run()
     {
@@ -91,9 +92,10 @@ public class AdvocateSmallAdvocatesDirector : Director
 
         StartCoroutine(DropAdvocates.Run());
         yield return new WaitForSeconds(2.5f);
-        // The bed advocate is locked 2.5 s after dropping starts. It becomes draggable again only
-        // when BedAdvocateRoutine finishes.
-        BedAdvocate.Draggable = false;
+        // The bed advocate is locked 2.5 s after dropping starts, unless BedAdvocateRoutine has
+        // already finished; otherwise it becomes draggable again only when that routine finishes.
+        if (!_bedAdvocateFreed)
+            BedAdvocate.Draggable = false;
     }
 
     private IEnumerator BedAdvocateRoutine()
@@ -106,6 +108,7 @@ public class AdvocateSmallAdvocatesDirector : Director
         BedAdvocate.SaveTransform();
         yield return MoveTo(BedAdvocate, BedAdvocateTarget);
         BedAdvocate.Draggable = true;
+        _bedAdvocateFreed = true;
         BedAdvocate.SaveTransform();
     }
 

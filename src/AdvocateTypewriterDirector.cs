@@ -185,6 +185,10 @@ public class AdvocateTypewriterDirector : Director
         {
             _allHooked = true;
         }
+        else
+        {
+            _allHooked = false;
+        }
     }
 
     /// <summary>

@@ -50,6 +50,11 @@ public class CrazyTownDirector : Director
     
     public override IEnumerator Run()
     {
+        // The inspector's override, when set, stands in for the ending the chapter before chose.
+        if (DebugOverrideEndingType != global::EndingType.None)
+        {
+            EndingType = DebugOverrideEndingType;
+        }
         _manager.SoundManager.StartMusic();
 
         // All four groups are hidden first, then only the chosen group is shown. An object listed
@@ -95,7 +100,7 @@ public class CrazyTownDirector : Director
             
             default:
                 // None, the reset value, lands here. The scene must be entered with EndingType
-                // already set.
+                // or the override already set.
                 throw new ArgumentOutOfRangeException();
         }
 

@@ -150,6 +150,7 @@ public class LenkaDecisionDirector : Director
             return;
         }
         // Flying in
+        Player.gameObject.GetComponentInChildren<SkinnedMeshRenderer>().shadowCastingMode = ShadowCastingMode.On;
         Player.DontReturnOnDeselect = false;
         Player.SetEnabled(true);
         Player.PlayAnimation(AnimatorTrigger.FloatTrigger);

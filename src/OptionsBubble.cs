@@ -37,6 +37,7 @@ public class OptionsBubble : MonoBehaviour, IPointerClickHandler, IPointerEnterH
 
     private Color _origBgColor;
     private Color _origArrowColor;
+    private Vector2 _origArrowPos;
     private Color _origTextColor;
     /// <summary>
     /// Captures the prefab's layout and colours once, on the first SetText, before any tween has
@@ -50,6 +51,7 @@ public class OptionsBubble : MonoBehaviour, IPointerClickHandler, IPointerEnterH
         _origBgSize = Background.rectTransform.sizeDelta;
         _origBgColor = Background.color;
         _origArrowColor = Arrow.color;
+        _origArrowPos = Arrow.rectTransform.anchoredPosition;
         _origTextColor = Text.color;
         _inited = true;
     }
@@ -69,6 +71,7 @@ public class OptionsBubble : MonoBehaviour, IPointerClickHandler, IPointerEnterH
         Background.rectTransform.sizeDelta = _origBgSize;
         Background.color = _origBgColor;
         Arrow.color = _origArrowColor;
+        Arrow.rectTransform.anchoredPosition = _origArrowPos;
         Text.color = _origTextColor;
         transform.localScale = Vector3.one;
     }

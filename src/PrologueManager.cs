@@ -101,7 +101,8 @@ public class PrologueManager : Graphic, UnityEngine.EventSystems.IPointerClickHa
                 }
 
                 bool clicked = false;
-                _clicked.AddListener(() => { clicked = true; });
+                UnityAction onClicked = () => { clicked = true; };
+                _clicked.AddListener(onClicked);
                 // Any tap ends the wait, even mid-animation; the hint appears only once the text
                 // has finished animating in.
                 while (!clicked) {
@@ -110,6 +111,7 @@ public class PrologueManager : Graphic, UnityEngine.EventSystems.IPointerClickHa
                     }
                     yield return null;
                 }
+                _clicked.RemoveListener(onClicked);
                 _tutorialIcon.SetActive(false);
             }
             else {

@@ -72,7 +72,8 @@ public class StageManager : MonoBehaviour
         if (d0 > d1) {target = targetR;d0 = d1;}
         if (d0 > d2) {target = targetL;}
         
-        // A time of zero jumps at once instead of tweening.
+        // A time of zero jumps at once instead of tweening; either way the last move stops.
+        _cameraTween?.Kill();
         if (tweenTime == 0)
         {
             _stageOffset = target;

@@ -32,6 +32,7 @@ public class TouchIcon : MonoBehaviour
     public void DestroySelf()
     {
         Effect.DOKill();
+        Effect.transform.DOKill();
         Destroy(gameObject);
     }
 
