@@ -40,6 +40,7 @@ public class FollowerObject : MonoBehaviour
     public void StopFollowing() {
         enabled = false;
         StopAllCoroutines();
+        _draggable.Animator.speed = _originalAnimSpeed;
     }
 
     private void Update() {
@@ -50,7 +51,8 @@ public class FollowerObject : MonoBehaviour
         if (_draggable.WalkInProgress) {
             StopAllCoroutines();
             _draggable.StopWalk();
-            // The stopped routine never restored the animator speed, so it is restored here.
+            // The stopped routine never restored the animator speed, so it is restored here, as in
+            // StopFollowing.
             _draggable.Animator.speed = _originalAnimSpeed;
         }
         _targetStage = _stageManager.ActiveStage;

@@ -153,7 +153,7 @@ public class RulesDraggableTests : RulesBase
         Near(start - new Vector3(2, 0, 0), Player.transform.localPosition);
     }
 
-    // A follower whose walk a stage change cuts short keeps the animator speed it had before walking.
+    // A follower whose walk a stage change or StopFollowing cuts short keeps the animator speed it had before walking.
     [Fact]
     public void FollowerCutShortKeepsItsAnimatorSpeed()
     {
@@ -167,6 +167,10 @@ public class RulesDraggableTests : RulesBase
         Rig.StageManager.ActivateStage(StageName.RoomMissB);
         Host.Run(8f);
         Assert.False(Lenka.WalkInProgress);
+        Assert.Equal(1f, Lenka.Animator.speed);
+        Rig.StageManager.ActivateStage(StageName.Hallway);
+        Host.Run(0.5f);
+        Lenka.Follower.StopFollowing();
         Assert.Equal(1f, Lenka.Animator.speed);
     }
 
