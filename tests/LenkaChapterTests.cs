@@ -119,20 +119,13 @@ public class LenkaChapterTests
     {
         Scenes.Register();
         var build = Host.Scenes["Execution"];
-        Host.Scenes["Execution"] = () =>
+        Host.Scenes["ExecutionMovedWrapper"] = () =>
         {
             build();
             UnityEngine.Object.FindObjectOfType<ExecutionDirector>().CharactersWrapper.position = new Vector3(3, 0, 0);
         };
         Scenes.Ending = "Advocate,Postponed";
-        Host.Out = System.IO.TextWriter.Null;
-        var session = new Session("Execution");
-        foreach (var line in Play.FileSteps("Lenka/Execution.txt")[0].Split("wait 14")[0].Split('\n'))
-        {
-            session.Execute(line);
-        }
-        session.Execute("wait 14");
-        Host.Out = Console.Out;
+        Play.Run("ExecutionMovedWrapper", Play.FileSteps("Lenka/Execution.txt")[0].Split("wait 14")[0] + "wait 14");
         var guard = GameManager.Instance.GetObjectByType(ObjectType.Guard1).transform.localPosition;
         Assert.Equal(-0.7f, guard.x, 3);
         Assert.Equal(-1.82f, guard.y, 3);
