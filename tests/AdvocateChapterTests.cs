@@ -1,4 +1,4 @@
-// The advocate's chapters (jobs 13–19), played with the commands a player types. Each chapter's
+// The advocate's chapters, played with the commands a player types. Each chapter's
 // commands are in Data/Advocate, split into steps by `#` lines; a chapter that goes on from an
 // earlier one in the same scene plays the earlier chapters' files first.
 using System;
@@ -10,11 +10,11 @@ public class AdvocateChapterTests
 {
     const string Helpers = "text: Good. Your case needs helpers.";
 
-    // Job 13: Lenka, the welcome (a plate breaks), Lenka and the plate; both choices declined stay open, the advocate's confirmed.
+    // Lenka, the welcome (a plate breaks), Lenka and the plate; both choices declined stay open, the advocate's confirmed.
     [Fact]
     public void IntroDeclinedChoicesStayOpenAdvocateConfirmed()
     {
-        var steps = Steps("Advocate", "13");
+        var steps = Steps("Advocate", "Intro");
         Play.InOrder(steps[0], "text: You are Mr K.? The advocate is expecting you.", "text: Ah, Mr K. I have heard of your trial.",
             "sound: A_O_Plate_brake", "text: I broke it on purpose.", "text: So you will entrust me with your case?",
             "text: Shall we run away together?", "text: Shall we run away together?");
@@ -23,11 +23,11 @@ public class AdvocateChapterTests
         Play.InOrder(steps[1], "text: So you will entrust me with your case?", Helpers);
     }
 
-    // Job 14: ten small advocates drop in, containers and the bed give up theirs, ten go into the holes; the decision starts.
+    // Ten small advocates drop in, containers and the bed give up theirs, ten go into the holes; the decision starts.
     [Fact]
     public void SmallAdvocatesIntoHolesThenDecision()
     {
-        var output = Steps("Advocate", "13", "14").Last();
+        var output = Steps("Advocate", "Intro", "SmallAdvocates").Last();
         Assert.Equal(10, Regex.Matches(output, "sound: A_O_LittleLawyer_drop").Count);
         Assert.Equal(10, Regex.Matches(output, "sound: A_O_LittleLayer_suck").Count);
         Play.InOrder(output, "text: Catch them and throw them into the holes. All ten.", "sound: A_O_Cabinet_open",
@@ -36,24 +36,24 @@ public class AdvocateChapterTests
             "text: The helpers are on their way. Now we have two options.");
     }
 
-    // Job 15: the typewriter and the warden's connections, each declined, then confirmed.
+    // The typewriter and the warden's connections, each declined, then confirmed.
     [Theory]
-    [InlineData("15-typewriter", "text: Shall I start typing?", "text: The petition needs four witnesses.", "text: Good. I'll lead you")]
-    [InlineData("15-connections", "text: Shall we trust the warden?", "text: Good. I'll lead you", "text: The petition needs")]
+    [InlineData("DecisionTypewriter", "text: Shall I start typing?", "text: The petition needs four witnesses.", "text: Good. I'll lead you")]
+    [InlineData("DecisionConnections", "text: Shall we trust the warden?", "text: Good. I'll lead you", "text: The petition needs")]
     public void DecisionDeclinedThenConfirmed(string file, string question, string chosen, string other)
     {
-        var steps = Steps("Advocate", "13", "14", file);
+        var steps = Steps("Advocate", "Intro", "SmallAdvocates", file);
         Assert.Contains(question, steps[^2]);
         Assert.DoesNotContain(chosen, steps[^2]);
         Play.InOrder(steps[^1], question, chosen);
         Assert.DoesNotContain(other, steps[^1]);
     }
 
-    // Job 16: four witnesses hung and moved between hooks with their quotes; sending declined, then confirmed: CrazyTown (confession).
+    // Four witnesses hung and moved between hooks with their quotes; sending declined, then confirmed: CrazyTown (confession).
     [Fact]
     public void TypewriterHooksThenCrazyTownConfession()
     {
-        var steps = Steps("Advocate", "13", "14", "15-typewriter", "16");
+        var steps = Steps("Advocate", "Intro", "SmallAdvocates", "DecisionTypewriter", "Typewriter");
         Play.InOrder(steps[^2], "text: “The accused turned up. That counts.” (the judge)",
             "text: “Slept in pyjamas till nine. Suspicious.” (the guard)", "text: “He insulted the court. I have it noted.” (the judge)",
             "text: “We ate his breakfast and he never grumbled.” (the guard)", "text: “Josef is a good man. He just works all the time.” (Elsa)",
@@ -63,32 +63,32 @@ public class AdvocateChapterTests
         Play.InOrder(steps[^1], "text: The petition is ready. Shall I send it?", "scene: CrazyTown", "text: I must confess.");
     }
 
-    // Job 17: the small doors merge (a door with itself does not), the right doors connect, the final door: LawAdvocate.
+    // The small doors merge (a door with itself does not), the right doors connect, the final door: LawAdvocate.
     [Fact]
     public void DoorsMergeIntoFinalDoorThenLawAdvocate()
     {
-        var output = Steps("Advocate", "13", "14", "15-connections", "17").Last();
+        var output = Steps("Advocate", "Intro", "SmallAdvocates", "DecisionConnections", "Doors").Last();
         Assert.Single(Regex.Matches(output, "sound: A_O_Door_combine_s1"));
         Play.InOrder(output, "sound: A_O_Door_mini_open", "sound: A_O_Door_combine_s1", "sound: A_O_Door_combine_s2",
             "sound: L_O_Door_out", "sound: G_O_Fall_start_door", "scene: LawAdvocate");
         Assert.DoesNotContain("error:", output);
     }
 
-    // Job 18: LawAdvocate: four door walks, then the advocate's help; the paintings merge, the player walks in: LawAdvocate2.
+    // LawAdvocate: four door walks, then the advocate's help; the paintings merge, the player walks in: LawAdvocate2.
     [Fact]
     public void DoorWalksHelpPaintingsThenLawAdvocate2()
     {
-        var output = Steps("LawAdvocate", "18")[0];
+        var output = Steps("LawAdvocate", "LawAdvocate")[0];
         Play.InOrder(output, "text: Only one way leads out. Look for it.", "sound: L_O_Door_out", "sound: L_O_Door_out",
             "sound: L_O_Door_out", "sound: L_O_Door_out", "text: You are walking in circles. Try joining the paintings.",
             "sound: L_O_Picture_combine_s1", "sound: L_O_Picture_combine_s2", "sound: L_O_enter_ink", "scene: LawAdvocate2");
     }
 
-    // Job 19: LawAdvocate2: the advocate eats twelve piles and grows, the floor opens: CrazyTown (the advocate's law).
+    // LawAdvocate2: the advocate eats twelve piles and grows, the floor opens: CrazyTown (the advocate's law).
     [Fact]
     public void AdvocateEatsPilesGrowsThenCrazyTownLaw()
     {
-        var steps = Steps("LawAdvocate2", "19");
+        var steps = Steps("LawAdvocate2", "LawAdvocate2");
         Assert.Equal(12, Regex.Matches(steps[1], "sound: L_O_Paper_eat").Count);
         Assert.True(Play.At(steps[1], "Advocate").y > Play.At(steps[0], "Advocate").y + 50, "the advocate did not grow");
         Play.InOrder(steps[2], "text: The last file. I feel rather heavy.", "sound: G_O_Fall_start", "scene: CrazyTown",

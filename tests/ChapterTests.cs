@@ -1,4 +1,4 @@
-// Jobs 11-12: the chapters played from their scene's start until the next scene loads.
+// The chapters played from their scene's start until the next scene loads.
 using System.Linq;
 using Xunit;
 
@@ -9,7 +9,7 @@ public class FlatCourtroomChapterTests
         return string.Concat(Enumerable.Repeat("click\nwait 2\n", count));
     }
 
-    // Job 11: Flat -> Courtroom: phone, guard, living room, warden, wardrobe and suit, warden
+    // Flat -> Courtroom: phone, guard, living room, warden, wardrobe and suit, warden
     // talk, door; Ctrl+F skips to the end.
     [Fact]
     public void FlatLeadsToCourtroom()
@@ -24,7 +24,7 @@ public class FlatCourtroomChapterTests
         Play.InOrder(Play.Run("Flat", "wait 1\nkey LeftControl+F\nwait 1"), "scene: Flat", "scene: Courtroom");
     }
 
-    // Job 12: Courtroom -> Advocate: the judge's dialogue, then the floor opens; Ctrl+F skips.
+    // Courtroom -> Advocate: the judge's dialogue, then the floor opens; Ctrl+F skips.
     [Fact]
     public void CourtroomLeadsToAdvocate()
     {

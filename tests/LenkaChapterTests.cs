@@ -1,4 +1,4 @@
-// Lenka's chapters and the endings (jobs 20–27), played with the commands a player types; the long
+// Lenka's chapters and the endings, played with the commands a player types; the long
 // command lists are in Data/Lenka, split into steps by `#` lines.
 using System;
 using System.Linq;
@@ -8,39 +8,39 @@ using Xunit;
 
 public class LenkaChapterTests
 {
-    // Job 20: Lenka's branch declined, then confirmed; the boxes merge, the player jumps in: LawLenka.
+    // Lenka's branch declined, then confirmed; the boxes merge, the player jumps in: LawLenka.
     [Fact]
     public void LenkaBranchMergesBoxesAndLoadsLawLenka()
     {
-        var steps = Steps("Advocate", "Job20.txt");
+        var steps = Steps("Advocate", "LenkaBranch.txt");
         Assert.Contains("text: Shall we run away together?", steps[0]);
         Assert.DoesNotContain("text: Let's run away together.", steps[0]);
         Play.InOrder(steps[1], "text: Shall we run away together?", "text: Let's run away together.",
             "sound: A_O_Box_combine_s1", "sound: A_O_Box_combine_s2", "sound: A_O_Box_open_big", "scene: LawLenka");
     }
 
-    // Job 21: LawLenka: the doors lead in circles, Lenka hints after four walks, the paintings merge: LawLenka2.
+    // LawLenka: the doors lead in circles, Lenka hints after four walks, the paintings merge: LawLenka2.
     [Fact]
     public void LawLenkaDoorsAndPaintingsLoadLawLenka2()
     {
-        var output = Steps("LawLenka", "Job21.txt")[0];
+        var output = Steps("LawLenka", "LawLenka.txt")[0];
         Play.InOrder(output, "text: We are in the court offices.", "sound: L_O_Door_out", "look: active stage Law1",
             "sound: L_O_Door_out", "sound: L_O_Door_out", "sound: L_O_Door_out",
             "text: The doors lead you in circles. Join the paintings.", "sound: L_O_Picture_combine_s1",
             "sound: L_O_Picture_combine_s2", "sound: L_O_enter_ink", "scene: LawLenka2");
     }
 
-    // Job 22: LawLenka2: Lenka eats eleven piles of files, then she ends the chapter: LenkaDecision.
+    // LawLenka2: Lenka eats eleven piles of files, then she ends the chapter: LenkaDecision.
     [Fact]
     public void LenkaEatsElevenPilesAndLoadsLenkaDecision()
     {
-        var output = Steps("LawLenka2", "Job22.txt")[0];
+        var output = Steps("LawLenka2", "LawLenka2.txt")[0];
         Assert.Equal(11, Regex.Matches(output, "sound: L_O_Paper_eat").Count);
         Play.InOrder(output, "text: So many files! And I am so hungry.", "sound: L_O_Paper_eat",
             "text: I can't any more. I'm so heavy.", "scene: LenkaDecision");
     }
 
-    // Job 23: Lenka's decision: the other object declined, this one declined, then confirmed.
+    // Lenka's decision: the other object declined, this one declined, then confirmed.
     [Theory]
     [InlineData("LenkaAdvocates.txt", "text: Will you confess?", "text: Shall I type?",
         "text: The small advocates have hidden.", "sound: A_O_Confession_transition")]
@@ -57,7 +57,7 @@ public class LenkaChapterTests
         Assert.DoesNotContain(otherResult, string.Concat(steps));
     }
 
-    // Job 24: Lenka's small advocates: the bed lifted, six figures on their room's hooks: CrazyTown (Lenka's advocates).
+    // Lenka's small advocates: the bed lifted, six figures on their room's hooks: CrazyTown (Lenka's advocates).
     [Fact]
     public void SmallAdvocatesOnHooksLoadCrazyTown()
     {
@@ -70,7 +70,7 @@ public class LenkaChapterTests
             "text: The small advocates are everywhere.");
     }
 
-    // Job 25: Lenka's confession: four testimonies in the courtroom: CrazyTown (Lenka's confession).
+    // Lenka's confession: four testimonies in the courtroom: CrazyTown (Lenka's confession).
     [Fact]
     public void ConfessionTestimoniesLoadCrazyTown()
     {
@@ -81,7 +81,7 @@ public class LenkaChapterTests
             "text: Everyone testified. Your file is thick now.");
     }
 
-    // Job 26: CrazyTown for each ending: the confusion, the explanations, one door declined twice (it
+    // CrazyTown for each ending: the confusion, the explanations, one door declined twice (it
     // stays in play), the other confirmed: Execution, whose prologue names who led K. and the door taken.
     [Theory]
     [InlineData("LenkaAdvocates", "text: The small advocates are everywhere.", "text: Postponement. Go in?",
@@ -100,7 +100,7 @@ public class LenkaChapterTests
             who, door);
     }
 
-    // Job 27: Execution: the prologue, the guards, the refused door, the hat, the door, the epilogue,
+    // Execution: the prologue, the guards, the refused door, the hat, the door, the epilogue,
     // the final message: ClearScene.
     [Fact]
     public void ExecutionEndsAtTheTitle()
@@ -113,7 +113,7 @@ public class LenkaChapterTests
             "text: The End", "text: after Franz Kafka", "scene: ClearScene");
     }
 
-    // Job 27: the guards drop onto the execution ground inside the characters' wrapper, wherever the scene puts it.
+    // The guards drop onto the execution ground inside the characters' wrapper, wherever the scene puts it.
     [Fact]
     public void ExecutionGuardsLandInTheirWrapper()
     {

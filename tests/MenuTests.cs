@@ -1,11 +1,11 @@
-// Jobs 1-5: the title screen, language, graphics settings, credits and quit, the pause menu.
+// The title screen, language, graphics settings, credits and quit, the pause menu.
 using Xunit;
 
 public class MenuTests
 {
     const string TitleButtons = "look: button Start\nlook: button Settings\nlook: button Credits\nlook: button Quit\n";
 
-    // Job 1: the K figure falls in with the title music; Start fades out and then loads Flat.
+    // The K figure falls in with the title music; Start fades out and then loads Flat.
     [Fact]
     public void TitleFallsInAndStartLoadsFlat()
     {
@@ -18,7 +18,7 @@ public class MenuTests
         Assert.StartsWith("scene: Flat", steps[3]);
     }
 
-    // Job 2: each language button switches the language and disables itself; prologue pages and
+    // Each language button switches the language and disables itself; prologue pages and
     // dialogue lines then come in that language, in later scenes too.
     [Fact]
     public void LanguageButtonsSwitchTheTexts()
@@ -33,7 +33,7 @@ public class MenuTests
             "text: Josef K. woke up on the morning of his thirtieth birthday.");
     }
 
-    // Job 3: Settings shows the presets with the current one disabled; each keeps its quality
+    // Settings shows the presets with the current one disabled; each keeps its quality
     // level and post-processing, seen on reopening; DisableForQuality's dust shows at level 0 only.
     [Fact]
     public void GraphicsPresetsSetQualityAndPostProcessing()
@@ -51,7 +51,7 @@ public class MenuTests
         Assert.Matches("look: on RoomJosefK: .*Dust", high[1]);
     }
 
-    // Job 4: Credits open over the menu and close again; Quit ends the program.
+    // Credits open over the menu and close again; Quit ends the program.
     [Fact]
     public void CreditsOpenAndCloseAndQuitEnds()
     {
@@ -63,7 +63,7 @@ public class MenuTests
         Assert.Equal("sound: UI_Click\nquit\n", steps[2]);
     }
 
-    // Job 5: Escape pauses a chapter (time stops, the menu shows); Continue and Escape resume;
+    // Escape pauses a chapter (time stops, the menu shows); Continue and Escape resume;
     // "to menu" loads the title screen; Exit ends the program.
     [Fact]
     public void PauseMenuStopsTimeAndLeaves()

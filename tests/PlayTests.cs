@@ -1,4 +1,4 @@
-// Jobs 6-10: dragging, dialogue, prologue pages, sound and floating decorations.
+// Dragging, dialogue, prologue pages, sound and floating decorations.
 using System.Linq;
 using System.Reflection;
 using Xunit;
@@ -10,7 +10,7 @@ public class PlayTests
     // The first guard's dialogue after the phone rings, with the second answer chosen; he goes next door.
     public const string FirstGuard = "wait 6\nclick\nwait 2\nclick\nwait 2\nclick\nwait 2\nchoose 2\nwait 1\nclick\nwait 2\nclick\nwait 2\nclick\nwait 8\n";
 
-    // Job 6: a drop on a target fires both sides' interactions (the target's, then the dragged
+    // A drop on a target fires both sides' interactions (the target's, then the dragged
     // one's); an object on another stage is not picked; the player dragged past the edge moves on.
     [Fact]
     public void DragsPickDropAndChangeStage()
@@ -25,7 +25,7 @@ public class PlayTests
         Assert.Contains("log: starting LivingRoomIntro", steps[5]);
     }
 
-    // Job 6, harmless mistakes: a drop on nothing returns the object; a drag on empty space picks
+    // Harmless mistakes: a drop on nothing returns the object; a drag on empty space picks
     // nothing and the stage centres again; a disabled (walking) character is not picked.
     [Fact]
     public void DragMistakesChangeNothing()
@@ -43,7 +43,7 @@ public class PlayTests
         Assert.DoesNotContain("UI_O_Pick", steps[4]);
     }
 
-    // Job 7: lines are bubbles over their speakers; a click during the text only finishes it, then a
+    // Lines are bubbles over their speakers; a click during the text only finishes it, then a
     // click or Space advances; the chosen option's branch follows; the camera takes the dialogue
     // angle and returns.
     [Fact]
@@ -69,7 +69,7 @@ public class PlayTests
         Assert.Equal(phone, Play.At(steps[7], "Phone"));
     }
 
-    // Job 8: prologue pages are tapped through one by one (a tap during a page's text only finishes
+    // Prologue pages are tapped through one by one (a tap during a page's text only finishes
     // it), with the tap hint on the first prologue; then the player falls onto the stage. A fall-in
     // shows no text.
     [Fact]
@@ -91,7 +91,7 @@ public class PlayTests
         Assert.DoesNotContain("text", fallIn);
     }
 
-    // Job 9: prologue music, then the level music; environment and UI sounds by their ids; random
+    // Prologue music, then the level music; environment and UI sounds by their ids; random
     // stage sounds and music accents in time.
     [Fact]
     public void SoundsPlayByIdAndAtRandom()
@@ -104,7 +104,7 @@ public class PlayTests
         Assert.Contains("sound: Music_Accent", steps[2]);
     }
 
-    // Job 10: floating decorations bob up and down around the point where the scene put them.
+    // Floating decorations bob up and down around the point where the scene put them.
     [Fact]
     public void DecorationsBobAroundTheirPlace()
     {
