@@ -8,7 +8,7 @@ public class AdvocateDecisionDirector : Director
 {
     public bool SkipInit { get; set; }
     
-    private bool _typewriteIntroSeen;
+    private bool _typewriterIntroSeen;
     private bool _kitchenIntroSeen;
     
     [Header( "Next Directors" )]
@@ -71,7 +71,7 @@ public class AdvocateDecisionDirector : Director
                 break;
             case StageName.Typewriter:
                 dialog = "AdvocateDecisionTypewriter";
-                _typewriteIntroSeen = true;
+                _typewriterIntroSeen = true;
                 break;
             case StageName.Kitchen:
                 dialog = "AdvocateDecisionConnections";
@@ -83,7 +83,7 @@ public class AdvocateDecisionDirector : Director
 
     private IEnumerator TypewriterActivated()
     {
-        if ( !_typewriteIntroSeen )
+        if ( !_typewriterIntroSeen )
             yield return Dialogue( "AdvocateDecisionTypewriter" );
         yield return DecisionDialog( "ChoiceConfirmTypewriter", SwitchToTypewriter );
     }

@@ -64,9 +64,9 @@ public class AdvocateLawDirector2 : LawDirectorPart1
 
         // player dialogs
         string id = "AdvocateLawPaintings";
-        AddPlayerDialog(SmallPic1, id, AfterPaitingsDialog);
-        AddPlayerDialog(SmallPic2, id, AfterPaitingsDialog);
-        AddPlayerDialog(SmallPic3, id, AfterPaitingsDialog);
+        AddPlayerDialog(SmallPic1, id, AfterPaintingsDialog);
+        AddPlayerDialog(SmallPic2, id, AfterPaintingsDialog);
+        AddPlayerDialog(SmallPic3, id, AfterPaintingsDialog);
     }
 
     private void OnDoorWalk()

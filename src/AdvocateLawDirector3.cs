@@ -102,10 +102,10 @@ public class AdvocateLawDirector3 : Director
     private IEnumerator EndScene()
     {
         DraggableObject advocate = _manager.GetObjectByType(ObjectType.Advocate);
-        Transform transform = advocate.transform;
-        Vector3 localPos = transform.localPosition;
+        Transform advocateTransform = advocate.transform;
+        Vector3 localPos = advocateTransform.localPosition;
         localPos.y = -5f;
-        transform.DOLocalMove(localPos, .9f).SetEase(Ease.InQuart).SetDelay(0.05f);
+        advocateTransform.DOLocalMove(localPos, .9f).SetEase(Ease.InQuart).SetDelay(0.05f);
         advocate.PlayAnimation(AnimatorTrigger.FloatTrigger);
 
         // The effect is moved under the player's parent, so its local position uses the same space
@@ -113,7 +113,7 @@ public class AdvocateLawDirector3 : Director
         // floor.
         HoleEffect.transform.parent = Player.transform.parent;
         HoleEffect.transform.localPosition =
-            (transform.transform.localPosition + Player.transform.localPosition) / 2 + Vector3.up * 0.01f;
+            (advocateTransform.localPosition + Player.transform.localPosition) / 2 + Vector3.up * 0.01f;
         HoleEffect.gameObject.SetActive(true);
         HoleEffect.Play();
 

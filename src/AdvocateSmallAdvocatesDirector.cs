@@ -38,8 +38,8 @@ public class AdvocateSmallAdvocatesDirector : Director
     /// </summary>
     private Vector3 Hole1Position;
     private Vector3 Hole2Position;
-    private int _counterH1 = 0;
-    private int _counterH2 = 0;
+    private int _hole1Count = 0;
+    private int _hole2Count = 0;
     private bool _bedAdvocateFreed;
 
     public override IEnumerator Run()
@@ -122,15 +122,15 @@ public class AdvocateSmallAdvocatesDirector : Director
         Vector3 holePos = hole == Hole1 ? Hole1Position : Hole2Position;
 
         advocate.transform.DOKill();
-        Vector3 target = new Vector3(0.86f, 0.28f, -0.5f);
-        advocate.transform.DOLocalMove(holePos + target, 0.2f).SetEase(Ease.InOutQuad);
+        Vector3 holeOffset = new Vector3(0.86f, 0.28f, -0.5f);
+        advocate.transform.DOLocalMove(holePos + holeOffset, 0.2f).SetEase(Ease.InOutQuad);
         advocate.transform.DOLocalRotate(Vector3.zero, 0.2f).SetEase(Ease.InOutQuad);
 
         // The index is read before the counters rise, so the first sucked advocate gets 1 and the
         // tenth gets 10.
         FlavourText(Utility.Translate("Trial/SmallAdvocate" + GetAdvocateIndex(advocate)));
-        if (hole == Hole2) _counterH2++;
-        else _counterH1++;
+        if (hole == Hole2) _hole2Count++;
+        else _hole1Count++;
 
         // Interaction pauses for 1.5 s, so no other action can start while the suck plays.
         StopInteraction();
@@ -151,12 +151,12 @@ public class AdvocateSmallAdvocatesDirector : Director
             KitchenCabinet.PlayAnimation(AnimatorTrigger.CloseTrigger); }
 
         // Each hole hides only once, when its own fifth advocate goes in.
-        if (hole == Hole1 && _counterH1 == 5) HideHole(Hole1);
-        if (hole == Hole2 && _counterH2 == 5) HideHole(Hole2);
+        if (hole == Hole1 && _hole1Count == 5) HideHole(Hole1);
+        if (hole == Hole2 && _hole2Count == 5) HideHole(Hole2);
 
         // The tenth advocate ends the sequence. If it went into Hole2, the kitchen dialogue plays
         // and the advocate walks to the Closet first.
-        if (_counterH1 + _counterH2 >= 10) yield return TransitionRoutine(hole == Hole2);
+        if (_hole1Count + _hole2Count >= 10) yield return TransitionRoutine(hole == Hole2);
 
         yield return null;
         DisableObject(advocate);
@@ -173,7 +173,7 @@ public class AdvocateSmallAdvocatesDirector : Director
         hole.transform.DOScale(0f, 1.01f).SetEase(Ease.InQuint).OnComplete(() => hole.gameObject.SetActive(false));
     }
 
-    private int GetAdvocateIndex(DraggableObject advocate) => (_counterH1 + _counterH2) % 10 + 1;
+    private int GetAdvocateIndex(DraggableObject advocate) => (_hole1Count + _hole2Count) % 10 + 1;
 
     private IEnumerator TransitionRoutine(bool isInKitchen)
     {

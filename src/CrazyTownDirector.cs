@@ -45,13 +45,13 @@ public class CrazyTownDirector : Director
     [RuntimeInitializeOnLoadMethod(RuntimeInitializeLoadType.SubsystemRegistration)]
     private static void InitStatic()
     {
-        EndingType = global::EndingType.None;
+        EndingType = EndingType.None;
     }
     
     public override IEnumerator Run()
     {
         // The inspector's override, when set, stands in for the ending the chapter before chose.
-        if (DebugOverrideEndingType != global::EndingType.None)
+        if (DebugOverrideEndingType != EndingType.None)
         {
             EndingType = DebugOverrideEndingType;
         }
@@ -82,19 +82,19 @@ public class CrazyTownDirector : Director
         GameObject[] objects;
         switch (EndingType)
         {
-            case global::EndingType.AdvocateConfession:
+            case EndingType.AdvocateConfession:
                 objects = AD_ConfessionObjects;
                 break;
             
-            case global::EndingType.AdvocateLaw:
+            case EndingType.AdvocateLaw:
                 objects = AD_LawObjects;
                 break;
             
-            case global::EndingType.LenkaConfession:
+            case EndingType.LenkaConfession:
                 objects = LE_ConfessionObjects;
                 break;
             
-            case global::EndingType.LenkaAdvocates:
+            case EndingType.LenkaAdvocates:
                 objects = LE_AdvocatesObjects;
                 break;
             
@@ -112,24 +112,24 @@ public class CrazyTownDirector : Director
 
         switch (EndingType)
         {
-            case global::EndingType.AdvocateConfession:
+            case EndingType.AdvocateConfession:
                 // Init comes before SetDirector, so the sub-director holds this reference when it
                 // runs.
                 AdvocateConfessionDirector.Init(this);
                 _manager.SetDirector(AdvocateConfessionDirector);
                 break;
             
-            case global::EndingType.AdvocateLaw:
+            case EndingType.AdvocateLaw:
                 AdvocateLawDirector.Init(this);
                 _manager.SetDirector(AdvocateLawDirector);
                 break;
             
-            case global::EndingType.LenkaConfession:
+            case EndingType.LenkaConfession:
                 LenkaConfessionDirector.Init(this);
                 _manager.SetDirector(LenkaConfessionDirector);
                 break;
             
-            case global::EndingType.LenkaAdvocates:
+            case EndingType.LenkaAdvocates:
                 LenkaAdvocatesDirector.Init(this);
                 _manager.SetDirector(LenkaAdvocatesDirector);
                 break;

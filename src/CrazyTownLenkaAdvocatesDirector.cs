@@ -56,10 +56,8 @@ public class CrazyTownLenkaAdvocatesDirector : Director
         // Show advocates
         for (var i = 0; i < SmallAdvocatesHallway.Length; i++)
         {
-            var advocate = SmallAdvocatesHallway[i];
-            _manager.SetCharacterSpecial(advocate, StageName.Hallway, true);
-            advocate = SmallAdvocatesLaw1[i];
-            _manager.SetCharacterSpecial(advocate, StageName.Law1, true);
+            _manager.SetCharacterSpecial(SmallAdvocatesHallway[i], StageName.Hallway, true);
+            _manager.SetCharacterSpecial(SmallAdvocatesLaw1[i], StageName.Law1, true);
             yield return new WaitForSeconds(0.2f);
         }
         
@@ -151,9 +149,9 @@ public class CrazyTownLenkaAdvocatesDirector : Director
                 .SetDelay(1);
 
             // Move up
-            var cupboard2Target = advocate.DefaultPos + new Vector3(0, 3f, 0);
+            var floatTarget = advocate.DefaultPos + new Vector3(0, 3f, 0);
 
-            advocate.transform.DOLocalMove(cupboard2Target, 5.0f)
+            advocate.transform.DOLocalMove(floatTarget, 5.0f)
                 .SetEase(Ease.InOutSine)
                 .OnComplete(() =>
                 {
@@ -165,7 +163,7 @@ public class CrazyTownLenkaAdvocatesDirector : Director
                         .SetLoops(-1, LoopType.Yoyo);
 
                     // Loop the up and down movement
-                    advocate.transform.DOLocalMove(cupboard2Target + Vector3.down * 0.2f, 5.5f)
+                    advocate.transform.DOLocalMove(floatTarget + Vector3.down * 0.2f, 5.5f)
                         .SetEase(Ease.InOutSine)
                         .SetLoops(-1, LoopType.Yoyo);
                 });

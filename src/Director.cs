@@ -128,7 +128,7 @@ public class Director : MonoBehaviour
         AddYarnSignalAction(Utility.YarnSignalNoCommand, () => result = false);
         yield return Dialogue(nodeName);
         // Clears every dialogue handler, including any plain signal handler added elsewhere.
-        RemovedAllDialogCommandHandlers();
+        RemoveSignalCommandHandlers();
         onComplete(result);
     }
     
@@ -162,14 +162,14 @@ public class Director : MonoBehaviour
         AddAction(whoType, _manager.GetObjectByType(targetType), action);
     }
 
-    protected void AddAction(ObjectType whoType, DraggableObject targetType, System.Func<IEnumerator> action)
+    protected void AddAction(ObjectType whoType, DraggableObject target, System.Func<IEnumerator> action)
     {
-        AddAction(_manager.GetObjectByType(whoType), targetType, () => StartCoroutine(action()), false);
+        AddAction(_manager.GetObjectByType(whoType), target, () => StartCoroutine(action()), false);
     }
 
-    protected void AddAction(ObjectType whoType, DraggableObject target, System.Func<DraggableObject, DraggableObject, IEnumerator> action, bool doMatch = false)
+    protected void AddAction(ObjectType whoType, DraggableObject target, System.Func<DraggableObject, DraggableObject, IEnumerator> action, bool repeatable = false)
     {
-        AddAction(_manager.GetObjectByType(whoType), target, action, doMatch);
+        AddAction(_manager.GetObjectByType(whoType), target, action, repeatable);
     }
 
     protected void AddAction(ObjectType whoType, ObjectType targetType, System.Func<DraggableObject, DraggableObject, IEnumerator> action, bool repeatable = false)
@@ -212,7 +212,7 @@ public class Director : MonoBehaviour
         AddInteraction(interaction, who, repeatable);
     }
 
-    protected void AddAction(DraggableObject who, DraggableObject target, System.Func<DraggableObject, DraggableObject, IEnumerator> action, bool doMatch = false)
+    protected void AddAction(DraggableObject who, DraggableObject target, System.Func<DraggableObject, DraggableObject, IEnumerator> action, bool repeatable = false)
     {
         var interaction = new Interaction
         {
@@ -220,7 +220,7 @@ public class Director : MonoBehaviour
             InvokableWithParams = (a, b) => StartCoroutine(action(a, b)),
         };
 
-        AddInteraction(interaction, who, doMatch);
+        AddInteraction(interaction, who, repeatable);
     }
 
     protected void AddAction(DraggableObject who, DraggableObject target, UnityAction action, bool repeatable = false)
@@ -308,9 +308,7 @@ public class Director : MonoBehaviour
             localPos = player.transform.localPosition;
             player.transform.position = prevPos;
 
-            var destination = Vector3.zero;
-            
-            yield return player.transform.DOLocalMove(localPos + destination, 0.2f).SetEase(Ease.InQuad).WaitForCompletion();
+            yield return player.transform.DOLocalMove(localPos, 0.2f).SetEase(Ease.InQuad).WaitForCompletion();
             
             player.PlayAnimation(nofall ? AnimatorTrigger.DoorNofallTrigger : AnimatorTrigger.DoorTrigger);
             // The door sound and opening come 0.94 s after the door animation trigger.
@@ -345,8 +343,8 @@ public class Director : MonoBehaviour
 
     protected void ReturnToSnapPoint(DraggableObject draggableObject)
     {
-        var playerSnapPoint = _stageManager.ActiveStage.GetSnapPointByCharacter(draggableObject.ObjectType);
-        draggableObject.SnapToNoOverridePosition(playerSnapPoint, 0.2f);
+        var snapPoint = _stageManager.ActiveStage.GetSnapPointByCharacter(draggableObject.ObjectType);
+        draggableObject.SnapToNoOverridePosition(snapPoint, 0.2f);
     }
 
     protected void StopInteraction()
@@ -366,14 +364,14 @@ public class Director : MonoBehaviour
         {
             // All signal, yes and no handlers are removed before the action starts, so one
             // dialogue signal fires the action only once.
-            RemovedAllDialogCommandHandlers();
+            RemoveSignalCommandHandlers();
             return StartCoroutine(action());
         });
     }
     
     protected void AddYarnSignalAction(string signal, UnityAction action)
     {
-        _manager.DialogueManager.DialogueRunner.AddCommandHandler(signal, (System.Delegate)action);
+        _manager.DialogueManager.DialogueRunner.AddCommandHandler(signal, action);
         _signalsAdded.Add(signal);
     }
 
@@ -382,7 +380,7 @@ public class Director : MonoBehaviour
     /// </summary>
     static List<string> _signalsAdded = new List<string>();
 
-    void RemovedAllDialogCommandHandlers()
+    void RemoveSignalCommandHandlers()
     {
         var runner = _manager.DialogueManager.DialogueRunner;
         runner.RemoveCommandHandler(Utility.YarnSignalCommand);

@@ -526,7 +526,7 @@ public class DraggableObject : MonoBehaviour
         WalkInProgress = true;
         
         
-        var outsideScreen = CheckForOffscreenPosition(targetStage);
+        CheckForOffscreenPosition(targetStage);
         
         // Recomputed because CheckForOffscreenPosition may have moved the object.
         direction = transform.localPosition - targetPosition;

@@ -96,7 +96,7 @@ public class ExecutionDirector : Director
         StartCoroutine(Utility.WaitAFrame(() => AddAction(ObjectType.Player, HatInWardrobe, AfterDressed)));
     }
 
-    private IEnumerator AfterDressed(DraggableObject player, DraggableObject wardrobe)
+    private IEnumerator AfterDressed(DraggableObject player, DraggableObject hat)
     {
         yield return null;
         StopInteraction();
@@ -227,7 +227,7 @@ public class ExecutionDirector : Director
                 
                 // From() makes the ground rise from 3 units below its placed height into place.
                 ExecutionGround.transform.DOLocalMoveY(ExecutionGround.transform.localPosition.y - 3, 0.3f).SetEase(Ease.OutQuad).From();
-                player.transform.DOLocalMove(Vector3.down * (offset), 0.2f).SetEase(Ease.InQuad).OnComplete(
+                player.transform.DOLocalMove(Vector3.down * offset, 0.2f).SetEase(Ease.InQuad).OnComplete(
                     () => player.PlayAnimation(AnimatorTrigger.LandHardTrigger));
 
                 g1.transform.localPosition = Vector3.up * 5 + Vector3.left * 0.7f + Vector3.forward * 0.46f;

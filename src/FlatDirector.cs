@@ -201,7 +201,7 @@ public class FlatDirector : Director
         }));
     }
 
-    private IEnumerator AfterDressed(DraggableObject player, DraggableObject wardrobe)
+    private IEnumerator AfterDressed(DraggableObject player, DraggableObject suit)
     {
         yield return null;
         _manager.SoundManager.PlaySound(SoundRef.Flat.F_O_Dress_K, Player.transform);

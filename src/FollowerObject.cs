@@ -57,9 +57,9 @@ public class FollowerObject : MonoBehaviour
         }
         _targetStage = _stageManager.ActiveStage;
 
-        var hoistPoint = _targetStage.GetSnapPointByCharacter(_draggable.ObjectType);
+        var snapPoint = _targetStage.GetSnapPointByCharacter(_draggable.ObjectType);
 
-        StartCoroutine(WalkRoutine(hoistPoint));
+        StartCoroutine(WalkRoutine(snapPoint));
     }
 
     private IEnumerator WalkRoutine(SnapPoint targetPoint)

@@ -391,19 +391,19 @@ public class GameManager : MonoBehaviour
     DraggableObject GetObjectWithinExtents(DraggableObject dragged)
     {
         var targets = StageManager.ActiveStage.Draggables;
-        var cam = this.Camera.Cam;
-        Quadrilateral draggedQuads = GetScreenQuad(dragged, Color.green, this.Camera.DragCamera, true);
+        var cam = Camera.Cam;
+        Quadrilateral draggedQuad = GetScreenQuad(dragged, Color.green, Camera.DragCamera, true);
         DraggableObject closestObj = null;
         float shortestDist = 1e7f;
 
-        var screenCenter = this.Camera.DragCamera.WorldToScreenPoint(dragged.Collider.bounds.center);
+        var screenCenter = Camera.DragCamera.WorldToScreenPoint(dragged.Collider.bounds.center);
 
         foreach (var target in targets)
         {
             if (target == dragged || !target.HasInteractionWith(dragged))
                 continue;
-            var objQuads = GetScreenQuad(target, Color.magenta, cam);
-            if (Utility.QuadsIntersect(draggedQuads, objQuads))
+            var targetQuad = GetScreenQuad(target, Color.magenta, cam);
+            if (Utility.QuadsIntersect(draggedQuad, targetQuad))
             {
                 var targetCenter = cam.WorldToScreenPoint(target.Collider.bounds.center);
                 var dist = Vector3.Distance(screenCenter, targetCenter);
@@ -420,15 +420,15 @@ public class GameManager : MonoBehaviour
 
     private Quadrilateral GetScreenQuad(DraggableObject draggable, Color debugColor, Camera cam, bool dragged = false)
     {
-        Quadrilateral draggedFrontQuad = draggable.GetFrontQuadrilateral(dragged);
-        var A = cam.WorldToScreenPoint(draggedFrontQuad.A);
-        var B = cam.WorldToScreenPoint(draggedFrontQuad.B);
-        var C = cam.WorldToScreenPoint(draggedFrontQuad.C);
-        var D = cam.WorldToScreenPoint(draggedFrontQuad.D);
-        Quadrilateral draggedScreenQuad = new Quadrilateral(A, B, C, D, true);
+        Quadrilateral frontQuad = draggable.GetFrontQuadrilateral(dragged);
+        var A = cam.WorldToScreenPoint(frontQuad.A);
+        var B = cam.WorldToScreenPoint(frontQuad.B);
+        var C = cam.WorldToScreenPoint(frontQuad.C);
+        var D = cam.WorldToScreenPoint(frontQuad.D);
+        Quadrilateral screenQuad = new Quadrilateral(A, B, C, D, true);
         var canvas = FindObjectOfType<Canvas>();
-        Utility.DrawDebugScreenQuad(draggedScreenQuad, debugColor, cam, canvas);
-        return draggedScreenQuad;
+        Utility.DrawDebugScreenQuad(screenQuad, debugColor, cam, canvas);
+        return screenQuad;
     }
 
     void SelectObject(DraggableObject obj)

@@ -88,13 +88,13 @@ public class LawDirectorPart1 : Director
         DraggableObject nonUsedPic = SmallPic1;
         if (nonUsedPic == b1 || nonUsedPic == b2) nonUsedPic = SmallPic2;
         if (nonUsedPic == b1 || nonUsedPic == b2) nonUsedPic = SmallPic3;
-        AddAction(nonUsedPic, MidPic1, CombineBoxesMid);
+        AddAction(nonUsedPic, MidPic1, CombinePicsMid);
 
         ResumeInteraction();
 
     }
 
-    protected IEnumerator CombineBoxesMid(DraggableObject b1, DraggableObject b2)
+    protected IEnumerator CombinePicsMid(DraggableObject b1, DraggableObject b2)
     {
         StopInteraction();
 
@@ -196,7 +196,7 @@ public class LawDirectorPart1 : Director
     /// Runs reset, removal of marked interactions and re-adding on separate frames, in that order.
     /// The three pairs cover every pairing of the small pictures.
     /// </summary>
-    protected IEnumerator AfterPaitingsDialog()
+    protected IEnumerator AfterPaintingsDialog()
     {
         yield return null;
         yield return null;

@@ -22,7 +22,7 @@ public class LenkaDecisionDirector : Director
     /// Set when Lenka is asked on that stage, so using the object afterwards skips the intro she
     /// already gave.
     /// </summary>
-    private bool _typewriteIntroSeen;
+    private bool _typewriterIntroSeen;
     private bool _hookIntroSeen;
     
     public override IEnumerator Run()
@@ -72,14 +72,14 @@ public class LenkaDecisionDirector : Director
         var hookPos = Hook.transform.position;
         var currPos = Player.transform.position;
         Player.transform.position = hookPos;
-        var fromPosition = Player.transform.localPosition;
+        var hookLocalPos = Player.transform.localPosition;
         Player.transform.position = currPos;
         // A fixed local offset from the hook that puts the hanging pose in place.
-        var toPosition = new Vector3(
+        var hangOffset = new Vector3(
             0.008f,
             -1.118f,
             -0.19f);
-        yield return Player.transform.DOLocalMove(fromPosition + toPosition, 0.2f).SetEase(Ease.InQuad).WaitForCompletion();
+        yield return Player.transform.DOLocalMove(hookLocalPos + hangOffset, 0.2f).SetEase(Ease.InQuad).WaitForCompletion();
         Player.gameObject.GetComponentInChildren<SkinnedMeshRenderer>().shadowCastingMode = ShadowCastingMode.Off;
         
         if (!_hookIntroSeen)
@@ -100,7 +100,7 @@ public class LenkaDecisionDirector : Director
                 break;
             case StageName.Typewriter:
                 introToPlay = "LenkaDecisionAdvocates";
-                _typewriteIntroSeen = true;
+                _typewriterIntroSeen = true;
                 break;
             case StageName.Courtroom:
                 introToPlay = "LenkaDecisionConfession";
@@ -114,7 +114,7 @@ public class LenkaDecisionDirector : Director
 
     private IEnumerator TypewriterActivated()
     {
-        if (!_typewriteIntroSeen)
+        if (!_typewriterIntroSeen)
         {
             yield return Dialogue("LenkaDecisionAdvocates");
         }

@@ -51,9 +51,9 @@ public class LenkaEscapeDirector : LawDirectorPart1
         StartFollow(ObjectType.Lenka);
 
         var dialogName = "LenkaEscape2Paintings";
-        AddPlayerDialog(SmallPic1, dialogName, AfterPaitingsDialog);
-        AddPlayerDialog(SmallPic2, dialogName, AfterPaitingsDialog);
-        AddPlayerDialog(SmallPic3, dialogName, AfterPaitingsDialog);
+        AddPlayerDialog(SmallPic1, dialogName, AfterPaintingsDialog);
+        AddPlayerDialog(SmallPic2, dialogName, AfterPaintingsDialog);
+        AddPlayerDialog(SmallPic3, dialogName, AfterPaintingsDialog);
     }
 
     /// <summary>

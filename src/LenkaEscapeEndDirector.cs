@@ -41,10 +41,10 @@ public class LenkaEscapeEndDirector : Director
             // A random 0.1 to 0.8 second delay between piles staggers their drops.
             yield return new WaitForSeconds(Random.Range(0.1f, 0.8f));
             pile.PlayAnimation(AnimatorTrigger.FallTrigger);
-            var ss = pile.GetComponentInChildren<AnimationSignalHandler>();
+            var signalHandler = pile.GetComponentInChildren<AnimationSignalHandler>();
             _manager.SoundManager.PlaySound(SoundRef.Law.L_O_Paper_land, pile.transform);
             // Each pile's particles switch on when its fall animation sends its signal.
-            ss.OnSignal.AddListener(()=>pile.GetComponentInChildren<ParticleSystem>(true).gameObject.SetActive(true));
+            signalHandler.OnSignal.AddListener(()=>pile.GetComponentInChildren<ParticleSystem>(true).gameObject.SetActive(true));
             // Only Lenka can be dropped onto a pile to eat it.
             AddAction(ObjectType.Lenka, pile, LenkaCollectRoutine, false);
         }
@@ -115,16 +115,16 @@ public class LenkaEscapeEndDirector : Director
     private IEnumerator EndScene()
     {
         var lenka = _manager.GetObjectByType(ObjectType.Lenka);
-        var t = lenka.transform;
-        var p = t.localPosition;
+        var lenkaTransform = lenka.transform;
+        var localPos = lenkaTransform.localPosition;
         // Lenka sinks to local y = -5, easing in like a fall.
-        p.y = -5;
-        t.DOLocalMove(p, 0.9f).SetEase(Ease.InQuart).SetDelay(0.05f);
+        localPos.y = -5;
+        lenkaTransform.DOLocalMove(localPos, 0.9f).SetEase(Ease.InQuart).SetDelay(0.05f);
         lenka.PlayAnimation(AnimatorTrigger.FloatTrigger);
         // The hole is moved under the player's parent and placed midway between Lenka and the
         // player, nudged 0.01 up.
         HoleEffect.transform.parent = Player.transform.parent;
-        HoleEffect.transform.localPosition = (t.transform.localPosition + Player.transform.localPosition) / 2 + Vector3.up*0.01f;
+        HoleEffect.transform.localPosition = (lenkaTransform.localPosition + Player.transform.localPosition) / 2 + Vector3.up*0.01f;
         HoleEffect.gameObject.SetActive(true);
         HoleEffect.Play();
         yield return FallThroughFloor();

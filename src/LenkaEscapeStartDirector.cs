@@ -45,9 +45,9 @@ public class LenkaEscapeStartDirector : Director
         
         // All three pairings are registered so any two of the small boxes can start the first
         // merge.
-        AddAction(Box1, Box2, CombineBoxesSmall, doMatch:false);
-        AddAction(Box3, Box2, CombineBoxesSmall, doMatch:false);
-        AddAction(Box1, Box3, CombineBoxesSmall, doMatch:false);
+        AddAction(Box1, Box2, CombineBoxesSmall, repeatable:false);
+        AddAction(Box3, Box2, CombineBoxesSmall, repeatable:false);
+        AddAction(Box1, Box3, CombineBoxesSmall, repeatable:false);
         
         AddOpenCloseAction(ObjectType.Player, Box1);
         AddOpenCloseAction(ObjectType.Player, Box2);
@@ -110,13 +110,13 @@ public class LenkaEscapeStartDirector : Director
         
         _manager.SoundManager.PlaySound(SoundRef.Advocate.A_O_Box_combine_s1);
 
-        Vector3 e = MidBox1.transform.localRotation.eulerAngles;
+        Vector3 rot = MidBox1.transform.localRotation.eulerAngles;
 
         b1.transform.DOLocalMove(targetPos, 0.22f);
         b2.transform.DOLocalMove(targetPos, 0.20f);
         
-        b1.transform.DOLocalRotate(e, 0.22f);
-        b2.transform.DOLocalRotate(e, 0.20f);
+        b1.transform.DOLocalRotate(rot, 0.22f);
+        b2.transform.DOLocalRotate(rot, 0.20f);
        
         yield return new WaitForSeconds(0.20f);
         
@@ -127,10 +127,10 @@ public class LenkaEscapeStartDirector : Director
         MidBox1.gameObject.SetActive(true);
         MidBox1.transform.localPosition = targetPos;
         // Keeps the authored scale before zeroing it, so the pop-in ends at full size.
-        Vector3 s = MidBox1.transform.localScale;
+        Vector3 oldScale = MidBox1.transform.localScale;
         MidBox1.transform.localScale = Vector3.zero;
         
-        yield return MidBox1.transform.DOScale(s, 0.4f).SetEase(Ease.OutBack).WaitForCompletion();
+        yield return MidBox1.transform.DOScale(oldScale, 0.4f).SetEase(Ease.OutBack).WaitForCompletion();
 
         // Clears every pairing on all three small boxes, including those with the two now merged,
         // before registering the new ones.
@@ -144,7 +144,7 @@ public class LenkaEscapeStartDirector : Director
         DraggableObject b3 = Box1;
         if (b3 == b1 || b3 == b2) b3 = Box2;
         if (b3 == b1 || b3 == b2) b3 = Box3;
-        AddAction(b3, MidBox1, CombineBoxesMid, doMatch:false);
+        AddAction(b3, MidBox1, CombineBoxesMid, repeatable:false);
 
         AddOpenCloseAction(ObjectType.Player, b3);
         AddOpenCloseAction(ObjectType.Player, MidBox1);
@@ -163,13 +163,13 @@ public class LenkaEscapeStartDirector : Director
         
         _manager.SoundManager.PlaySound(SoundRef.Advocate.A_O_Box_combine_s2);
 
-        Vector3 e = FinalBox.transform.localRotation.eulerAngles;
+        Vector3 rot = FinalBox.transform.localRotation.eulerAngles;
 
         b1.transform.DOLocalMove(targetPos, 0.22f);
         b2.transform.DOLocalMove(targetPos, 0.20f);
 
-        b1.transform.DOLocalRotate(e, 0.22f);
-        b2.transform.DOLocalRotate(e, 0.20f);
+        b1.transform.DOLocalRotate(rot, 0.22f);
+        b2.transform.DOLocalRotate(rot, 0.20f);
         
         yield return new WaitForSeconds(0.18f);
         
@@ -185,16 +185,16 @@ public class LenkaEscapeStartDirector : Director
         FinalBox.transform.localPosition = targetPos;
         FinalBox.gameObject.SetActive(true);
         
-        Vector3 s = FinalBox.transform.localScale;
+        Vector3 finalScale = FinalBox.transform.localScale;
         FinalBox.transform.localScale = Vector3.zero;
 
-        yield return FinalBox.transform.DOScale(s, 0.4f).SetEase(Ease.OutBack).WaitForCompletion();
+        yield return FinalBox.transform.DOScale(finalScale, 0.4f).SetEase(Ease.OutBack).WaitForCompletion();
         // Runs only after the scale tween finishes, so the collider is rebuilt at full size.
         FinalBox.RecalculateCollider();
         
         DisableObject(b1);
         DisableObject(b2);
-        AddAction(ObjectType.Player, FinalBox, PlayerFinalAnim, doMatch:false);
+        AddAction(ObjectType.Player, FinalBox, PlayerFinalAnim, repeatable:false);
         // Cached once FinalBox is in place; PlayerFinalAnim moves toward this position.
         _finalBoxSnapPointPos = FinalBoxSnapPoint.position;
     }

@@ -30,11 +30,11 @@ public class LenkaSmallAdvocatesDirector : Director
 
     
     
-    private int _hooked = 0;
+    private int _hookedCount = 0;
     
-    private DraggableObject _closeCabinetAdvocate;
-    private DraggableObject _closeFridgeAdvocate;
-    private DraggableObject _kitchenCuboardAdvocate;
+    private DraggableObject _closetCabinetAdvocate;
+    private DraggableObject _closetFridgeAdvocate;
+    private DraggableObject _kitchenCounterAdvocate;
     private DraggableObject _bedAdvocate;
 
     public Light FridgeLight;
@@ -66,29 +66,29 @@ public class LenkaSmallAdvocatesDirector : Director
         
         
         AddOpenAction(ObjectType.Player, ClosetCabinet);
-        _closeCabinetAdvocate = ClosetSmallAdvocates[0];
+        _closetCabinetAdvocate = ClosetSmallAdvocates[0];
         // Runs alongside the open action and reveals the figure hidden inside.
         AddAction(ObjectType.Player, ClosetCabinet, ()=>
         {
-            _closeCabinetAdvocate.gameObject.SetActive(true);
+            _closetCabinetAdvocate.gameObject.SetActive(true);
         });
         
         AddOpenAction(ObjectType.Player, ClosetFridge);
-        _closeFridgeAdvocate = ClosetSmallAdvocates[2];
+        _closetFridgeAdvocate = ClosetSmallAdvocates[2];
         AddAction(ObjectType.Player, ClosetFridge, ()=>
         {
             FridgeLight.gameObject.SetActive(true);
-            _closeFridgeAdvocate.gameObject.SetActive(true);
+            _closetFridgeAdvocate.gameObject.SetActive(true);
         });
         
         AddOpenAction(ObjectType.Player, KitchenCounter);
         // Closet figure 1 and kitchen figure 2 are visible from the start. The others stay hidden
         // until their container opens, or until the bed is dragged.
         ClosetSmallAdvocates[1].gameObject.SetActive(true);
-        _kitchenCuboardAdvocate = KitchenSmallAdvocates[0];
+        _kitchenCounterAdvocate = KitchenSmallAdvocates[0];
         AddAction(ObjectType.Player, KitchenCounter, ()=>
         {
-            _kitchenCuboardAdvocate.gameObject.SetActive(true);
+            _kitchenCounterAdvocate.gameObject.SetActive(true);
         });
         
         AddOpenAction(ObjectType.Player, KitchenCabinet);
@@ -145,7 +145,7 @@ public class LenkaSmallAdvocatesDirector : Director
     private IEnumerator LenkaActivated(DraggableObject o1, DraggableObject o2)
     {
         // Six matches the six hooks, and each hook is disabled once used.
-        if (_hooked >= 6) yield return Dialogue("LenkaSmallAdvocatesEnd", SwitchToCrazytown);
+        if (_hookedCount >= 6) yield return Dialogue("LenkaSmallAdvocatesEnd", SwitchToCrazytown);
         else yield return Dialogue("LenkaSmallAdvocatesIntro");
     }
 
@@ -163,7 +163,7 @@ public class LenkaSmallAdvocatesDirector : Director
         _manager.SoundManager.PlaySound(SoundRef.Advocate.A_O_Hook_put);
         yield return new WaitForSeconds(0.4f);
         
-        // Read before _hooked is incremented, so the first figure hung gets text 1 and the sixth
+        // Read before _hookedCount is incremented, so the first figure hung gets text 1 and the sixth
         // gets text 6, whichever figure it is.
         FlavourText(Utility.Translate("Trial/SmallAdvocate" + GetAdvocateIndex(who)));
 
@@ -178,24 +178,24 @@ public class LenkaSmallAdvocatesDirector : Director
         who.ReturnToDefaultParent();
         who.SaveTransform();
 
-        _hooked++;
+        _hookedCount++;
         
         yield return new WaitForSeconds(1.5f);
         
         // Closes the container this figure came from once it has been hung.
-        if (who == _closeCabinetAdvocate)
+        if (who == _closetCabinetAdvocate)
         {
             CloseDraggable(ClosetCabinet);
         }
 
-        if (who == _closeFridgeAdvocate)
+        if (who == _closetFridgeAdvocate)
         {
             CloseDraggable(ClosetFridge);
             yield return new WaitForSeconds(0.4f);
             FridgeLight.gameObject.SetActive(false);
         }
 
-        if (who == _kitchenCuboardAdvocate)
+        if (who == _kitchenCounterAdvocate)
         {
             CloseDraggable(KitchenCounter);
         }
@@ -203,8 +203,8 @@ public class LenkaSmallAdvocatesDirector : Director
 
     private int GetAdvocateIndex(DraggableObject advocate)
     {
-        // Gives 1 to 10. With _hooked at 0 to 5 this is 1 to 6.
-        return _hooked % 10 + 1;
+        // Gives 1 to 10. With _hookedCount at 0 to 5 this is 1 to 6.
+        return _hookedCount % 10 + 1;
     }
 
     private IEnumerator SwitchToCrazytown()

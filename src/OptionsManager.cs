@@ -76,13 +76,13 @@ public class OptionsManager : MonoBehaviour
         
         if (SpeechBubble.ShowTutorial)
         {
-            var ic = Instantiate(GameManager.Instance.PrologueManager.ClickIconPrefab, option.transform);
-            _tutorialIcon = ic.gameObject;
+            var clickIcon = Instantiate(GameManager.Instance.PrologueManager.ClickIconPrefab, option.transform);
+            _tutorialIcon = clickIcon.gameObject;
             var rectTrans = _tutorialIcon.GetComponent<RectTransform>();
             rectTrans.anchoredPosition = new Vector2(option.Size.x / 2f - 20, -30);
             option.OnClickEvent.AddListener(() =>
             {
-                ic.DestroySelf();
+                clickIcon.DestroySelf();
             });
         }
     }
@@ -135,7 +135,7 @@ public class OptionsManager : MonoBehaviour
 
         position += (Vector3)offset;
 
-        var offsetB = 0f;
+        var vertOffset = 0f;
 
         for (int i = 0; i < Options.Length; i++)
         {
@@ -145,9 +145,9 @@ public class OptionsManager : MonoBehaviour
 
             // Each active bubble goes below the last by its own height plus 30: two 100-high
             // bubbles land at 130 and 260.
-            offsetB += option.Size.y + 30f;
+            vertOffset += option.Size.y + 30f;
             
-            option.SetPosition(position, cam, canvas, offsetB, alignLeft);
+            option.SetPosition(position, cam, canvas, vertOffset, alignLeft);
         }
     }
 

@@ -60,7 +60,7 @@ public class PeriodicallyDropObjects : MonoBehaviour
             coroutines.Add(AnimateObj(DropInfos[j], offset));
         }
 
-        yield return Extensions.WaitForAllCoroutines(this, coroutines);
+        yield return this.WaitForAllCoroutines(coroutines);
     }
 
     System.Collections.IEnumerator AnimateObj(DropInfo dropInfo, float dropDelay)

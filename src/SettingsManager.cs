@@ -13,14 +13,14 @@ public class SettingsManager : MonoBehaviour {
    public static bool EnablePostProcess = true;
 
    void OnEnable() {
-      var getQualityLevel = QualitySettings.GetQualityLevel();
-      Debug.Log("kvalita " + getQualityLevel);
+      var qualityLevel = QualitySettings.GetQualityLevel();
+      Debug.Log("kvalita " + qualityLevel);
       
       // Any state that is neither High nor Low, such as level 0 with post-processing off, is shown
       // as Medium.
-      if (getQualityLevel == 0 && EnablePostProcess) {
+      if (qualityLevel == 0 && EnablePostProcess) {
          SetHigh();
-      } else if (getQualityLevel == 1 && !EnablePostProcess) {
+      } else if (qualityLevel == 1 && !EnablePostProcess) {
          SetLow();
       } else {
          SetMedium();

@@ -76,19 +76,19 @@ public class Stage : MonoBehaviour
     {
         if (_interactGuardOn) return;
         
-        var sps = GetAllInteractablesFor(dragged);
-        foreach (var sp in sps)
+        var interactables = GetAllInteractablesFor(dragged);
+        foreach (var interactable in interactables)
         {
-            if (sp == dragged) continue;
-            if(sp == skipthis) continue;
+            if (interactable == dragged) continue;
+            if(interactable == skipthis) continue;
             
             if (show)
             {
-                sp.SetGlow(GlowStrength.Low, 10f);
+                interactable.SetGlow(GlowStrength.Low, 10f);
             }
             else
             {
-                sp.SetGlow(GlowStrength.None, 10f);
+                interactable.SetGlow(GlowStrength.None, 10f);
             }
         }
     }
@@ -120,10 +120,10 @@ public class Stage : MonoBehaviour
 
     public Vector3 GetFarRightPoint()
     {
-        Vector3 left = transform.position;
-        left.z -= Depth;
-        left.x += Width / 2;
-        return left;
+        Vector3 right = transform.position;
+        right.z -= Depth;
+        right.x += Width / 2;
+        return right;
     }
     
     /// <summary>
@@ -178,10 +178,10 @@ public class Stage : MonoBehaviour
         _interactGuardOn = false;
         if (_gameManager.PlayerSelected)
         {
-            var ints = GetAllInteractablesFor(_gameManager.Player);
-            foreach (var s in ints)
+            var interactables = GetAllInteractablesFor(_gameManager.Player);
+            foreach (var interactable in interactables)
             {
-                s.SetGlow(GlowStrength.Low, 10f);
+                interactable.SetGlow(GlowStrength.Low, 10f);
             }
         }
     }
@@ -203,10 +203,10 @@ public class Stage : MonoBehaviour
         // its objects.
         StopAllCoroutines();
 
-        var ints = GetAllInteractablesFor(_gameManager.Player);
-        foreach (var s in ints)
+        var interactables = GetAllInteractablesFor(_gameManager.Player);
+        foreach (var interactable in interactables)
         {
-            s.SetGlow(GlowStrength.None, 10f);
+            interactable.SetGlow(GlowStrength.None, 10f);
         }
         
     }

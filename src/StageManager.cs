@@ -180,9 +180,8 @@ public class StageManager : MonoBehaviour
             stage.PrevStage = i > 0 ? VisibleStages[i - 1] : VisibleStages[^1];
             // Uses this stage's own width times its index, so the spacing only adds up to
             // LevelWidth when all visible stages have the same width.
-            var offset = i * stage.Width * Vector3.right;
-            stage.transform.position = offset;
-            stage.StageOffset = (i * stage.Width);
+            stage.transform.position = i * stage.Width * Vector3.right;
+            stage.StageOffset = i * stage.Width;
             LevelWidth += stage.Width;
         }
 
@@ -215,25 +214,24 @@ public class StageManager : MonoBehaviour
         {
             // The next neighbour starts 3 units further right and eases back over 1 s. Both slides
             // last 1 s, so whichever finishes clears _isInAnim.
-            var gameObject = ActiveStage.NextStage;
-            var localPosition = gameObject.transform.localPosition;
-            gameObject.transform.localPosition  += Vector3.right * 3;
+            var nextStage = ActiveStage.NextStage;
+            var localPosition = nextStage.transform.localPosition;
+            nextStage.transform.localPosition  += Vector3.right * 3;
             _isInAnim = true;
-            gameObject.transform.DOLocalMove(localPosition, 1).SetEase(Ease.OutExpo).OnComplete(() => { _isInAnim = false; });
+            nextStage.transform.DOLocalMove(localPosition, 1).SetEase(Ease.OutExpo).OnComplete(() => { _isInAnim = false; });
         }
         if (animType == StageAnimType.AnimBothSides || animType == StageAnimType.AnimOnlyLeft)
         {
-            var gameObject = ActiveStage.PrevStage;
-            var localPosition = gameObject.transform.localPosition;
-            gameObject.transform.localPosition  += Vector3.left * 3;
+            var prevStage = ActiveStage.PrevStage;
+            var localPosition = prevStage.transform.localPosition;
+            prevStage.transform.localPosition  += Vector3.left * 3;
             _isInAnim = true;
-            gameObject.transform.DOLocalMove(localPosition, 1).SetEase(Ease.OutExpo).OnComplete(() => { _isInAnim = false; });
+            prevStage.transform.DOLocalMove(localPosition, 1).SetEase(Ease.OutExpo).OnComplete(() => { _isInAnim = false; });
         }
         
         if (animType != StageAnimType.None)
         {
-            var camerapoint = Vector3.zero;
-            _gameManager.SoundManager.PlaySound(SoundRef.General.G_O_Room_shift, camerapoint);
+            _gameManager.SoundManager.PlaySound(SoundRef.General.G_O_Room_shift, Vector3.zero);
             
         }
     }
@@ -273,8 +271,7 @@ public class StageManager : MonoBehaviour
         _flyingOut = true;
         foreach (var stage in VisibleStages)
         {
-            var go = stage.gameObject;
-            go.transform.DOLocalMoveY(15, .9f).SetEase(Ease.InExpo);
+            stage.transform.DOLocalMoveY(15, .9f).SetEase(Ease.InExpo);
         }
 
         yield return new WaitForSeconds(.9f);

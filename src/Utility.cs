@@ -98,7 +98,7 @@ public static class Utility
     {
         if (text.Contains("%"))
         {
-            return text.Substring(0, text.IndexOf('%') - 0);
+            return text.Substring(0, text.IndexOf('%'));
         }
 
         return text;
