@@ -47,11 +47,10 @@ public static partial class Scenes
         decision.Typewriter = rig.Obj("Typewriter", StageName.Typewriter, new Vector3(-1.6f, 0.7f, -0.8f), new Vector3(0.6f, 0.4f, 0.5f));
 
         typewriter.MusicLoop = Rig.Clip("Music_Typewriter");
-        var hook = new Vector3(0.3f, 0.3f, 0.1f);
-        typewriter.CourtRoomHookLeft = rig.Obj("CourtRoomHookLeft", StageName.Courtroom, new Vector3(-0.9f, 1.3f, 0.2f), hook);
-        typewriter.CourtRoomHookRight = rig.Obj("CourtRoomHookRight", StageName.Courtroom, new Vector3(1.7f, 1.3f, 0.2f), hook);
-        typewriter.KRoomHookLeft = rig.Obj("KRoomHookLeft", StageName.RoomJosefK, new Vector3(-0.9f, 1.3f, 0.2f), hook);
-        typewriter.KRoomHookRight = rig.Obj("KRoomHookRight", StageName.RoomJosefK, new Vector3(1f, 1.3f, 0.2f), hook);
+        typewriter.CourtRoomHookLeft = rig.Obj("CourtRoomHookLeft", StageName.Courtroom, new Vector3(-0.9f, 1.3f, 0.2f), HookSize);
+        typewriter.CourtRoomHookRight = rig.Obj("CourtRoomHookRight", StageName.Courtroom, new Vector3(1.7f, 1.3f, 0.2f), HookSize);
+        typewriter.KRoomHookLeft = rig.Obj("KRoomHookLeft", StageName.RoomJosefK, new Vector3(-0.9f, 1.3f, 0.2f), HookSize);
+        typewriter.KRoomHookRight = rig.Obj("KRoomHookRight", StageName.RoomJosefK, new Vector3(1f, 1.3f, 0.2f), HookSize);
 
         // Three small doors in the left room merge into the middle and then the final door, which
         // stands in place of a wall segment; the right room's two doors lead into each other.

@@ -113,7 +113,7 @@ public class Session
             {
                 target = moved;
             }
-            Input.mousePosition = (Vector3)Vector2.Lerp(start, target, Mathf.Min(1f, i / (float)DragSteps));
+            Input.mousePosition = Vector2.Lerp(start, target, Mathf.Min(1f, i / (float)DragSteps));
             Host.Frame();
         }
         Input.SetMouseButton(0, false);
@@ -297,7 +297,7 @@ public class Session
 
     static Vector2 RectCentre(RectTransform rect)
     {
-        var size = Vector2.Scale(rect.sizeDelta, (Vector2)rect.lossyScale);
+        var size = Vector2.Scale(rect.sizeDelta, rect.lossyScale);
         return (Vector2)rect.position + Vector2.Scale(new Vector2(0.5f, 0.5f) - rect.pivot, size);
     }
 }

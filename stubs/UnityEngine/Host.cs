@@ -112,7 +112,7 @@ namespace UnityEngine
             _initializers ??= typeof(Host).Assembly.GetTypes()
                 .SelectMany(t => t.GetMethods(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 .Where(m => m.IsDefined(typeof(RuntimeInitializeOnLoadMethodAttribute)))
-                .OrderBy(m => 4 - (int)m.GetCustomAttribute<RuntimeInitializeOnLoadMethodAttribute>().loadType).ToList();
+                .OrderByDescending(m => m.GetCustomAttribute<RuntimeInitializeOnLoadMethodAttribute>().loadType).ToList();
             _initializers.ForEach(m => m.Invoke(null, null));
         }
     }
