@@ -42,10 +42,10 @@ public class AdvocateIntroDirector : Director
         
         yield return new WaitForSeconds( 1 );
         // Started without waiting, so Lenka walks while the action below is being registered.
-        StartCoroutine( WalkToStage( ObjectType.Lenka, StageName.AdvocateOffice, 1 ) );
+        StartCoroutine( WalkToStage( ObjectType.Lenka, StageName.AdvocateOffice, Utility.DefaultWalkSpeed ) );
         AddAction( ObjectType.Player, ObjectType.Advocate, () =>
         {
-            StartCoroutine( WalkToStage( ObjectType.Lenka, StageName.Hallway, 1 ) );
+            StartCoroutine( WalkToStage( ObjectType.Lenka, StageName.Hallway, Utility.DefaultWalkSpeed ) );
             // Registered before the dialogue starts, so it is in place when the script raises its
             // signal.
             AddYarnSignalAction( LenkaMakesNoise );
@@ -56,7 +56,7 @@ public class AdvocateIntroDirector : Director
     private IEnumerator AfterLenkaExtraDialog()
     {
         ResumeInteraction();
-        yield return WalkToStage( ObjectType.Lenka, StageName.Hallway, 1 );
+        yield return WalkToStage( ObjectType.Lenka, StageName.Hallway, Utility.DefaultWalkSpeed );
     }
 
     private IEnumerator LenkaMakesNoise()
@@ -80,7 +80,7 @@ public class AdvocateIntroDirector : Director
 
     private void LenkaInteraction()
     {
-        StartCoroutine( WalkToStage( ObjectType.Lenka, StageName.Hallway, 1 ) );
+        StartCoroutine( WalkToStage( ObjectType.Lenka, StageName.Hallway, Utility.DefaultWalkSpeed ) );
         ResetActions( ObjectType.Advocate );
         
         AddYarnSignalAction( AdvocateComes );
@@ -91,13 +91,13 @@ public class AdvocateIntroDirector : Director
     {
         // The Advocate is shifted 4 units right so that he walks in to the hallway from that side.
         _manager.GetObjectByType( ObjectType.Advocate ).transform.localPosition += Vector3.right * 4;
-        yield return WalkToStage( ObjectType.Advocate, StageName.Hallway, 1 );
+        yield return WalkToStage( ObjectType.Advocate, StageName.Hallway, Utility.DefaultWalkSpeed );
     }
 
     private void AfterHallWayDialog()
     {
-        StartCoroutine( WalkToStage( ObjectType.Advocate, StageName.AdvocateOffice, 1 ) );
-        StartCoroutine( WalkToStage( ObjectType.Lenka, StageName.Kitchen, 1 ) );
+        StartCoroutine( WalkToStage( ObjectType.Advocate, StageName.AdvocateOffice, Utility.DefaultWalkSpeed ) );
+        StartCoroutine( WalkToStage( ObjectType.Lenka, StageName.Kitchen, Utility.DefaultWalkSpeed ) );
         
         // Both choices stay open. Declining either one registers it again.
         AddDecisionDialog( ObjectType.Advocate, "ChoiceConfirmAdvocate", AdvocateChoiceConfirmed );

@@ -31,7 +31,7 @@ public class CrazyTownAdvocateLawDirector : Director
         _stageManager.SetStages(new[] {StageName.AdvocateOffice}, StageAnimType.None);
         _stageManager.ActivateStage(StageName.AdvocateOffice);
         _manager.SetCharacter(ObjectType.Advocate, StageName.AdvocateOffice, true);
-        _manager.GetObjectByType(ObjectType.Advocate).transform.localScale = Vector3.one * 1.75f;
+        _manager.GetObjectByType(ObjectType.Advocate).transform.localScale = Vector3.one * AdvocateLawDirector3.FinalScale;
         _manager.GetObjectByType(ObjectType.Advocate).GetComponentInChildren<StepSignalHandler>().Big = true;
         _manager.GetObjectByType(ObjectType.Advocate).GetComponent<FollowerObject>().AnimSpeed = 0.8f;
         
@@ -124,7 +124,7 @@ public class CrazyTownAdvocateLawDirector : Director
         // Interaction stays stopped while the advocate walks and talks, so no other action can
         // start meanwhile.
         StopInteraction();
-        yield return WalkToStage(ObjectType.Advocate, stage, 2);
+        yield return WalkToStage(ObjectType.Advocate, stage, Utility.RunSpeed);
         yield return Dialogue(dialogue);
     }
 }

@@ -212,7 +212,7 @@ public class CrazyTownDirector : Director
         // Runs alongside the walk and saves the player's transform 1.2 s after the walk starts.
         StartCoroutine(SaveTransformAfterTime());
         
-        yield return Player.WalkTo(doorPos, 1f);
+        yield return Player.WalkTo(doorPos, Utility.DefaultWalkSpeed);
         
         // Turn 0.1 s, play the door animation, open the door 0.84 s later, then wait 1.4 s before
         // the stages fly out.

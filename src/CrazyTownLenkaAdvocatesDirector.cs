@@ -29,7 +29,7 @@ public class CrazyTownLenkaAdvocatesDirector : Director
         _stageManager.SetStages(new[] {StageName.Kitchen}, StageAnimType.None);
         _stageManager.ActivateStage(StageName.Kitchen);
         _manager.SetCharacter(ObjectType.Lenka, StageName.Kitchen, true);
-        _manager.GetObjectByType(ObjectType.Lenka).transform.localScale = Vector3.one * 1.75f;
+        _manager.GetObjectByType(ObjectType.Lenka).transform.localScale = Vector3.one * LenkaEscapeEndDirector.FinalScale;
 
         // Prologue
         yield return _manager.PrologueManager.Prologue("Trial/prologue_insane", StageName.Kitchen);

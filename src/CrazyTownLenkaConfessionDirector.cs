@@ -25,7 +25,7 @@ public class CrazyTownLenkaConfessionDirector : Director
         _stageManager.SetStages(new StageName[] { StageName.Kitchen }, StageAnimType.None);
         _stageManager.ActivateStage(StageName.Kitchen);
         _manager.SetCharacter(ObjectType.Lenka, StageName.Kitchen, true);
-        _manager.GetObjectByType(ObjectType.Lenka).transform.localScale = Vector3.one * 1.75f;
+        _manager.GetObjectByType(ObjectType.Lenka).transform.localScale = Vector3.one * LenkaEscapeEndDirector.FinalScale;
         _manager.DialogueManager.DialogCameraStyle = CameraAngle.DialogueBigChar;
         yield return _manager.PrologueManager.Prologue("Trial/prologue_insane", StageName.Kitchen);
 
@@ -106,7 +106,7 @@ public class CrazyTownLenkaConfessionDirector : Director
     private IEnumerator WaitForLenkaDialogue(StageName stage, string dialogue)
     {
         StopInteraction();
-        yield return WalkToStage(ObjectType.Lenka, stage, 2f);
+        yield return WalkToStage(ObjectType.Lenka, stage, Utility.RunSpeed);
         yield return Dialogue(dialogue);
     }
 }

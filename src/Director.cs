@@ -88,7 +88,7 @@ public class Director : MonoBehaviour
         if ( target.ObjectType.HasCharacterAnimations() )
         {
             var stageName = _stageManager.GetStageForPosition(destination.position);
-            yield return target.WalkTo(stageName, position, 1f);
+            yield return target.WalkTo(stageName, position, Utility.DefaultWalkSpeed);
         }
 
         target.SaveTransform();
@@ -328,7 +328,7 @@ public class Director : MonoBehaviour
         
     }
     
-    protected IEnumerator WalkToStage(ObjectType type, StageName stageName, float speed = 1f)
+    protected IEnumerator WalkToStage(ObjectType type, StageName stageName, float speed = Utility.DefaultWalkSpeed)
     {
         var character = _manager.GetObjectByType(type);
         // SetCharacter moves the character onto the stage. Its local position there is read as the

@@ -480,14 +480,14 @@ public class DraggableObject : MonoBehaviour
         Actions.Interactions.RemoveAll(a => a.MarkedForDelete);
     }
 
-    public IEnumerator WalkTo(Vector3 targetPosition, float speed = 1f)
+    public IEnumerator WalkTo(Vector3 targetPosition, float speed = Utility.DefaultWalkSpeed)
     {
         var targetStage = _stageManager.ActiveStage;
         yield return WalkTo(targetStage, targetPosition, speed);
     }
 
 
-    public IEnumerator WalkTo(StageName targetStage, Vector3 targetPosition, float speed = 1f) {
+    public IEnumerator WalkTo(StageName targetStage, Vector3 targetPosition, float speed = Utility.DefaultWalkSpeed) {
         var actualTargetStage = _stageManager.GetStageByName(targetStage);
         yield return WalkTo(actualTargetStage, targetPosition, speed);
     }
@@ -501,7 +501,7 @@ public class DraggableObject : MonoBehaviour
         Animator.SetTrigger((int)AnimatorTrigger.IdleTrigger);
     }
 
-    public IEnumerator WalkTo(Stage targetStage, Vector3 targetPosition, float speed = 1f) {
+    public IEnumerator WalkTo(Stage targetStage, Vector3 targetPosition, float speed = Utility.DefaultWalkSpeed) {
         if (WalkInProgress) {
             Debug.LogWarning("first stop walk!");
             StopWalk();
@@ -577,13 +577,13 @@ public class DraggableObject : MonoBehaviour
         
         // Beyond ±4 world x the object jumps to x = 4 on that side. Example: x = -6 with sign +1
         // becomes x = 4.
-        if (pos.x < -4) {
-            transform.position = new Vector3(sign * 4, pos.y, pos.z);
+        if (pos.x < -Utility.OffScreenPosOffset) {
+            transform.position = new Vector3(sign * Utility.OffScreenPosOffset, pos.y, pos.z);
             return true;
         }
 
-        if (pos.x > 4) {
-            transform.position = new Vector3(sign * 4, pos.y, pos.z);
+        if (pos.x > Utility.OffScreenPosOffset) {
+            transform.position = new Vector3(sign * Utility.OffScreenPosOffset, pos.y, pos.z);
             return true;
         }
 

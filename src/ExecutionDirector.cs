@@ -147,12 +147,12 @@ public class ExecutionDirector : Director
         g1.transform.position = targetPos;
         targetPos = g1.transform.localPosition;
         g1.transform.position = g1p;
-        StartCoroutine(g1.WalkTo(targetPos, 1f));
+        StartCoroutine(g1.WalkTo(targetPos, Utility.DefaultWalkSpeed));
         
         // Guard2 sets off 0.6 s after Guard1.
         yield return new WaitForSeconds(0.6f);
         
-        StartCoroutine(g2.WalkTo(targetPos, 1f));
+        StartCoroutine(g2.WalkTo(targetPos, Utility.DefaultWalkSpeed));
     }
 
     private IEnumerator EndGameScene()

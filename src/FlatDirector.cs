@@ -69,7 +69,7 @@ public class FlatDirector : Director
         Phone.transform.DOPunchPosition(Vector3.up * 0.03f, 0.8f, 10);
         yield return new WaitForSeconds(0.3f);
         ShowCharacter(ObjectType.Guard1);
-        yield return WalkToStage(ObjectType.Guard1, StageName.RoomJosefK, 1f);
+        yield return WalkToStage(ObjectType.Guard1, StageName.RoomJosefK, Utility.DefaultWalkSpeed);
 
         // Tutorial bubbles are enabled only for the first guard dialogue.
         SpeechBubble.ShowTutorial = true;
@@ -85,7 +85,7 @@ public class FlatDirector : Director
         
         yield return new WaitForSeconds(1f);
         
-        yield return WalkToStage(ObjectType.Guard1, StageName.LivingRoom, 1f);
+        yield return WalkToStage(ObjectType.Guard1, StageName.LivingRoom, Utility.DefaultWalkSpeed);
         
         AddPlayerDialog(ObjectType.Guard1, "LivingRoomIntro", AfterLivingRoom);
         AddPlayerDialog(ObjectType.Guard2, "LivingRoomIntro", AfterLivingRoom);
@@ -158,9 +158,9 @@ public class FlatDirector : Director
         _manager.SoundManager.PlaySound(SoundRef.Flat.F_O_Phone);
         // Guard1 comes back to the bedroom for the phone dialogue and then returns to the living
         // room.
-        yield return WalkToStage(ObjectType.Guard1, StageName.RoomJosefK, 2f);
+        yield return WalkToStage(ObjectType.Guard1, StageName.RoomJosefK, Utility.RunSpeed);
         yield return Dialogue("Phone2");
-        yield return WalkToStage(ObjectType.Guard1, StageName.LivingRoom, 1f);
+        yield return WalkToStage(ObjectType.Guard1, StageName.LivingRoom, Utility.DefaultWalkSpeed);
     }
     
     private void AfterLivingRoom()
@@ -182,7 +182,7 @@ public class FlatDirector : Director
         StopInteraction();
         // Guard2 walks into RoomMissB before the dialogue. The wardrobe can be opened only after
         // this talk.
-        yield return WalkToStage(ObjectType.Guard2, StageName.RoomMissB, 2);
+        yield return WalkToStage(ObjectType.Guard2, StageName.RoomMissB, Utility.RunSpeed);
         yield return Dialogue("RoomBNoCoat");
         ResumeInteraction();
         AddOpenAction(ObjectType.Player, Wardrobe, OnWardrobeOpen);
@@ -217,7 +217,7 @@ public class FlatDirector : Director
         AddAction(ObjectType.Player, ObjectType.Warden, () =>
         {
             StopFollow(ObjectType.Guard2);
-            StartCoroutine(WalkToStage(ObjectType.Guard2, StageName.LivingRoom, 1f));
+            StartCoroutine(WalkToStage(ObjectType.Guard2, StageName.LivingRoom, Utility.DefaultWalkSpeed));
             StartCoroutine(Dialogue("WardenTalk", AfterWardenTalk));
         });
         

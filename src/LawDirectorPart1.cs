@@ -177,7 +177,7 @@ public class LawDirectorPart1 : Director
         targetPos = Player.transform.localPosition;
         Player.transform.position = curPos;
 
-        yield return Player.WalkTo(targetPos, speed: 1f);
+        yield return Player.WalkTo(targetPos, speed: Utility.DefaultWalkSpeed);
 
         yield return Player.transform.DOLocalRotate(new Vector3(0, 0, 0), 0.4f).SetEase(Ease.InOutQuad).WaitForCompletion();
 

@@ -29,7 +29,7 @@ public class LenkaConfessionDirector : Director
         // darkness closes in around the player.
         FadeOutBlack.transform.position = playerPos + new Vector2(0, -90);
         FadeOutBlack.DOColor(Color.black, 3f);
-        StartCoroutine(WalkToStage(ObjectType.Lenka, StageName.ClosetLenka, 2f));
+        StartCoroutine(WalkToStage(ObjectType.Lenka, StageName.ClosetLenka, Utility.RunSpeed));
         yield return new WaitForSeconds(2f);
         
         _stageManager.AnimNeighbourStagesOut();
@@ -56,7 +56,7 @@ public class LenkaConfessionDirector : Director
         var elsaTargetPos = elsa.transform.localPosition;
         // Elsa starts 1.5 units right of her snap point and walks back onto it in one second.
         elsa.transform.localPosition += Vector3.right * 1.5f;
-        StartCoroutine(elsa.WalkTo(elsaTargetPos, 1f));
+        StartCoroutine(elsa.WalkTo(elsaTargetPos, Utility.DefaultWalkSpeed));
         yield return null;
         foreach (var l in CourtroomLightsAfter)
         {
@@ -95,7 +95,7 @@ public class LenkaConfessionDirector : Director
         StopInteraction();
         yield return new WaitForSeconds(0.4f);
         var elsa = _manager.GetObjectByType(ObjectType.Elsa);
-        StartCoroutine(elsa.WalkTo(elsa.transform.localPosition + Vector3.right * 4, 1f));
+        StartCoroutine(elsa.WalkTo(elsa.transform.localPosition + Vector3.right * 4, Utility.DefaultWalkSpeed));
         // This dims every light in the loaded scenes, not just the two courtroom arrays.
         var lights = FindObjectsOfType<Light>();
         foreach (var l in lights)

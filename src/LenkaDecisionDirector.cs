@@ -30,8 +30,7 @@ public class LenkaDecisionDirector : Director
         _stageManager.SetStages(new StageName[] { StageName.ClosetLenka }, StageAnimType.None);
         _stageManager.ActivateStage(StageName.ClosetLenka);
         _manager.SoundManager.StartMusic();
-        // This 1.75 is the same value as LenkaEscapeEndDirector.FinalScale.
-        _manager.GetObjectByType(ObjectType.Lenka).transform.localScale = Vector3.one * 1.75f;
+        _manager.GetObjectByType(ObjectType.Lenka).transform.localScale = Vector3.one * LenkaEscapeEndDirector.FinalScale;
         _manager.DialogueManager.DialogCameraStyle = CameraAngle.DialogueBigChar;
 
         yield return _manager.PrologueManager.FallIn(StageName.ClosetLenka);

@@ -94,7 +94,7 @@ public class LenkaEscapeDirector : LawDirectorPart1
         yield return null;
         ResumeInteraction();
         // Following is stopped first so Lenka walks to Law3 on her own.
-        yield return WalkToStage(ObjectType.Lenka, StageName.Law3, 1f);
+        yield return WalkToStage(ObjectType.Lenka, StageName.Law3, Utility.DefaultWalkSpeed);
     }
 
 
